@@ -1,0 +1,223 @@
+using System;
+using System.Collections.Generic;
+using Utilities.Geometry;
+using Utilities.Time;
+using Utilities.Dispose;
+
+namespace ContourMap
+{
+    /// <summary>
+    /// Holds the sampled elevation points, with lazily cached bounds.
+    /// </summary>
+    public class SamplingData : ResourceDispose
+    {
+        public SamplingData() {
+            samplingdata_list = new List<SamplingPoint>();
+        }
+
+        #region Property
+
+        public double XMin
+        {
+            get
+            {
+                // int.MaxValue marks the bound as not computed. The bound is never recomputed, so
+                // points added after the first read are ignored, and an empty list returns the
+                // sentinel.
+                if (x_min == int.MaxValue)
+                {
+                    for (int i = 0; i < samplingdata_list.Count; i++)
+                    {
+                        if (x_min > samplingdata_list[i].X)
+                        {
+                            x_min = samplingdata_list[i].X;
+                        }
+                    }
+                }
+                return x_min;
+            }
+        }
+
+        public double XMax
+        {
+            get
+            {
+                if (x_max == int.MinValue)
+                {
+                    for (int i = 0; i < samplingdata_list.Count; i++)
+                    {
+                        if (x_max < samplingdata_list[i].X)
+                        {
+                            x_max = samplingdata_list[i].X;
+                        }
+                    }
+                }
+                return x_max;
+            }
+        }
+
+        public double YMin
+        {
+            get
+            {
+                if (y_min == int.MaxValue)
+                {
+                    for (int i = 0; i < samplingdata_list.Count; i++)
+                    {
+                        if (y_min > samplingdata_list[i].Y)
+                        {
+                            y_min = samplingdata_list[i].Y;
+                        }
+                    }
+                }
+                return y_min;
+            }
+        }
+
+        public double YMax
+        {
+            get
+            {
+                if (y_max == int.MinValue)
+                {
+                    for (int i = 0; i < samplingdata_list.Count; i++)
+                    {
+                        if (y_max < samplingdata_list[i].Y)
+                        {
+                            y_max = samplingdata_list[i].Y;
+                        }
+                    }
+                }
+                return y_max;
+            }
+        }
+
+        public List<SamplingPoint> SamplingDataList
+        {
+            get { return samplingdata_list; }
+        }
+
+        #endregion
+
+        public int GetSamplingCount()
+        {
+            return samplingdata_list.Count;
+        }
+
+        /// <summary>
+        /// Orders the points by Y, then by X within each run of equal Y.
+        /// </summary>
+        public void Sort()
+        {
+            SamplingPoint pt;
+            if (samplingdata_list.Count < 2)
+            {
+                return;
+            }
+            // First sorts everything by Y, then re-sorts each equal-Y run in place.
+            samplingdata_list.Sort(new Comparison<SamplingPoint>(SamplingPoint.YComparer));
+
+            pt = samplingdata_list[0];
+            LinkedList<SamplingPoint> tmp = new LinkedList<SamplingPoint>();
+            int i = 1;
+            for (; i < samplingdata_list.Count; i++)
+            {
+                SamplingPoint e = samplingdata_list[i];
+                if (pt.Y != e.Y)
+                {
+                    if (tmp.Count > 0)
+                    {
+                        using (Sorter<SamplingPoint> sorter = new Sorter<SamplingPoint>(tmp.Count))
+                        {
+                            foreach (SamplingPoint item in tmp)
+                            {
+                                sorter.Add(item);
+                            }
+                            if (!sorter.Sorted)
+                            {
+                                sorter.Sort(new Comparison<SamplingPoint>(SamplingPoint.XComparer));
+                                // The run ends just before i, so it starts at i - tmp.Count. For a
+                                // run of 3 ending before i = 7, the copy starts at index 4.
+                                sorter.CopyTo(samplingdata_list, i - tmp.Count);
+                            }
+                        }
+
+                        tmp.Clear();
+                    }
+                    pt = e;
+                }
+                else
+                {
+                    // Adds the run's first point once, then each further equal-Y point, so a run
+                    // of n points holds n entries.
+                    if(tmp.Count == 0 || tmp.Last.Value != pt)
+                        tmp.AddLast(pt);
+
+                    if(tmp.Last.Value != e)
+                        tmp.AddLast(e);
+                }
+            }
+            // The last run has no following Y change to flush it, so it is handled after the loop.
+            if (tmp.Count > 0)
+            {
+                using (Sorter<SamplingPoint> sorter = new Sorter<SamplingPoint>(tmp.Count))
+                {
+                    foreach (SamplingPoint item in tmp)
+                    {
+                        sorter.Add(item);
+                    }
+                    if (!sorter.Sorted)
+                    {
+                        sorter.Sort(new Comparison<SamplingPoint>(SamplingPoint.XComparer));
+                        sorter.CopyTo(samplingdata_list, i - tmp.Count);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// An empty list returns min = int.MaxValue and max = int.MinValue, so min is greater than
+        /// max.
+        /// </summary>
+        public void GetRange(out double min_x, out double max_x, out double min_y, out double max_y)
+        {
+            min_x = min_y = int.MaxValue;
+            max_x = max_y = int.MinValue;
+
+            for (int i = 0; i < samplingdata_list.Count; i++)
+            {
+                SamplingPoint pt = samplingdata_list[i];
+                if (pt.X < min_x)
+                {
+                    min_x = pt.X;
+                }
+                if (pt.X > max_x)
+                {
+                    max_x = pt.X;
+                }
+                if (pt.Y < min_y)
+                {
+                    min_y = pt.Y;
+                }
+                if (pt.Y > max_y)
+                {
+                    max_y = pt.Y;
+                }
+            }
+        }
+
+        #region Variable
+
+        double x_min = int.MaxValue;
+
+        double x_max = int.MinValue;
+
+        double y_min = int.MaxValue;
+
+        double y_max = int.MinValue;
+
+        protected List<SamplingPoint> samplingdata_list;
+
+        #endregion
+    }
+}
