@@ -122,7 +122,7 @@ namespace ContourMap
         /// Returns the index of the first segment crossed by p1-p2, or -1; with fewer than two
         /// points it is always -1.
         /// </summary>
-        public int IsCross(Point p1, Point p2)
+        public int IsCross(Utilities.Geometry.Point p1, Utilities.Geometry.Point p2)
         {
             for (int i = 0; i < this.Count - 1; i++)
             {
@@ -159,7 +159,7 @@ namespace ContourMap
                     if (Lines.GetValueFromLine(test_point, this[i], this[i + 1]) *
                     Lines.GetValueFromLine(auxiliary_point, this[i], this[i + 1]) > 0)
                     {
-                        Point point_of_intersect = Lines.PointOfIntersect(this[i], this[i + 1], test_point, auxiliary_point);
+                        Utilities.Geometry.Point point_of_intersect = Lines.PointOfIntersect(this[i], this[i + 1], test_point, auxiliary_point);
                         if (Lines.PointInLineSegment(point_of_intersect, this[i], this[i + 1]/*测点前估测交点必须落在当前线段之内*/))
                         {
                             double parameter = Lines.TwoPointDistance(point_of_intersect, test_point);

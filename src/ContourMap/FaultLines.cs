@@ -4,10 +4,8 @@ using System.Drawing;
 using System.IO;
 using System.Data;
 using Utilities.Geometry;
-using Utilities.Assert;
 using Utilities.Transform;
 using Utilities.Dispose;
-using Utilities.Dispose.ResourceDispose_Visitor;
 
 namespace ContourMap
 {

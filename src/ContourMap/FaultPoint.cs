@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using Utilities.Geometry;
 using Utilities.Dispose;
-using Utilities.Dispose.ResourceDispose_Visitor;
 
 namespace ContourMap
 {

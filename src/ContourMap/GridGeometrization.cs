@@ -812,7 +812,7 @@ namespace ContourMap
                 LambdaPoint pt1 = intersect_points[i];
                 LambdaPoint pt2 = intersect_points[i + 1];
                 //获取其中点坐标
-                Point mid_point = Point.GetCentralPoint(pt1, pt2);
+                Utilities.Geometry.Point mid_point = Utilities.Geometry.Point.GetCentralPoint(pt1, pt2);
                 //对中点坐标进行判断确定压线所扫描的网格
                 int ii = 0;
                 int jj = 0;
@@ -1031,7 +1031,7 @@ namespace ContourMap
         /// IsCross.
         /// </summary>
         public bool GetIntersectionFaultLine(
-            Point point1, Point point2, GridPoint owner_grid_point,
+            Utilities.Geometry.Point point1, Utilities.Geometry.Point point2, GridPoint owner_grid_point,
             out List<FaultLine> FaultLineList, out List<int> PointIndexList)
         {
             FaultLineList = new List<FaultLine>();
@@ -1602,8 +1602,8 @@ namespace ContourMap
             int i = 0, j = 0;
             if (PointInGrid(new Utilities.Geometry.Point(x, y), ref i, ref j))
             {
-                Matrix A = new Matrix(4, 4);
-                Matrix B = new Matrix(4, 1);
+                Matrix<double> A = Matrix<double>.Build.Dense(4, 4);
+                Matrix<double> B = Matrix<double>.Build.Dense(4, 1);
                 for (int index = 0; index < x_index.Length; index++)
                 {
                     GridPoint p = GetGridPoint(i + x_index[index], j + y_index[index]);
@@ -1623,7 +1623,7 @@ namespace ContourMap
                         return double.MinValue;
                     }
                 }
-                Matrix X = A.Solve(B);
+                Matrix<double> X = A.Solve(B);
                 double z = X[0, 0] * x * y + X[1, 0] * x + X[2, 0] * y + X[3, 0];
                 return z;
             }

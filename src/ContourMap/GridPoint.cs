@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Utilities.Drawing;
 using Utilities.Dispose;
-using Utilities.Dispose.ResourceDispose_Visitor;
-using Utilities.Assert;
 using Utilities.Geometry;
 using MathNet.Numerics.LinearAlgebra;
 
@@ -324,7 +322,7 @@ namespace ContourMap
 			var A = (MedianPoint.X - this.X) / grid_geometrization.XInterval;
 			var B = (MedianPoint.Y - this.Y) / grid_geometrization.YInterval;
 			var points_index = this.FivePointsIndex;
-			var matrix = new Matrix(5, 5);
+			var matrix = Matrix<double>.Build.Dense(5, 5);
 			for (var i = 0; i < 5; i++)
 			{
 				for (var j = 0; j < 5; j++)
@@ -367,7 +365,7 @@ namespace ContourMap
 					}
 				}
 			}
-			var vector = new Matrix(5, 1);
+			var vector = Matrix<double>.Build.Dense(5, 1);
 			vector[0, 0] = 0; 
 			vector[1, 0] = 0;
 			vector[2, 0] = 2; 

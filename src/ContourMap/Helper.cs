@@ -1,9 +1,8 @@
-using MathNet.Numerics.Interpolation.Algorithms;
+using MathNet.Numerics.Interpolation;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using DotSpatial.Geometries;
 using MathNet.Numerics.Approximate;
 
 namespace ContourMap
@@ -20,9 +19,9 @@ namespace ContourMap
         {
             if (pointf.Length < 3 || processor == null)
                 return;
-            EquidistantPolynomialInterpolation interX = new EquidistantPolynomialInterpolation();
+            IInterpolation interX = null;
 
-            EquidistantPolynomialInterpolation interY = new EquidistantPolynomialInterpolation();
+            IInterpolation interY = null;
 
             // Closed curves run while j + 2 <= Length and open curves while j + 2 < Length. j
             // steps by 2, so neighbouring windows share their end point and the pieces join up.
@@ -57,8 +56,8 @@ namespace ContourMap
                     x.Add(LastPoint[i].X);
                     y.Add(LastPoint[i].Y);
                 }
-                interX.Init(0, 10, x);
-                interY.Init(0, 10, y);
+                interX = Barycentric.InterpolatePolynomialEquidistant(0, 10, x);
+                interY = Barycentric.InterpolatePolynomialEquidistant(0, 10, y);
                 // Draws ten short lines, from k to k + 1 for k = 0..9, across the whole window.
                 // The int casts truncate the coordinates.
                 for (double k = 0; k < 10; k++)
@@ -90,8 +89,8 @@ namespace ContourMap
         {
             if (pointf.Length < 3 || processor == null)
                 return;
-            PolynomialInterpolation interX = new PolynomialInterpolation();
-            PolynomialInterpolation interY = new PolynomialInterpolation();
+            IInterpolation interX = null;
+            IInterpolation interY = null;
             // Each pass draws only the span from pointf[j] to pointf[j + 1]. Its neighbours are
             // used only to shape that span.
             for (int j = 0; j < pointf.Length; j++)
@@ -140,8 +139,8 @@ namespace ContourMap
                 // the curve ends at the last point reached by the span from j = Length - 2.
                 if (LastPoint.Count < 3)
                     continue;
-                interX.Init(T, x);
-                interY.Init(T, y);
+                interX = MathNet.Numerics.Interpolate.Polynomial(T, x);
+                interY = MathNet.Numerics.Interpolate.Polynomial(T, y);
                 // Draws ten one-unit steps, e.g. for j = 2 it draws t = 30..39, each line ending
                 // at t + 1.
                 for (double t = (j + 1) * 10; t < (j + 2) * 10; t++)
@@ -162,7 +161,7 @@ namespace ContourMap
         /// <summary>
         /// 样条插值
         /// </summary>
-        public static void InterpolationSmoothingCurve(object processor, PointF[] pointf, bool closed, Pen pen)
+        public static void InterpolationSmoothingCurve(object processor, PointF[] pointf, bool closed, Pen pen = null)
         {
             // Draws a quadratic B-spline through all points. Unlike the other methods, it has no
             // minimum of three points.

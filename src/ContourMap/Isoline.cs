@@ -5,7 +5,6 @@ using Brush = Utilities.Drawing.Brush;
 using SolidBrush = Utilities.Drawing.SolidBrush;
 using Pen = Utilities.Drawing.Pen;
 using Utilities.Dispose;
-using Utilities.Dispose.ResourceDispose_Visitor;
 
 namespace ContourMap
 {

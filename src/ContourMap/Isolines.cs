@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Collections;
 using System.Collections.Generic;
-using Utilities.Mathematics;
 using Utilities.Geometry;
 using Utilities.Transform;
 using Utilities.Time;
@@ -1615,7 +1614,7 @@ namespace ContourMap
                             FaultLineAndSubIsoline fl_sub = end_point as FaultLineAndSubIsoline;
                             subisoline = fl_sub.subisoline;
                         }
-                        Point next_point = null;
+                        Utilities.Geometry.Point next_point = null;
                         // The walk enters a sub-isoline at one end and leaves at the other. The
                         // matching search point for the far end of the same sub-isoline is then
                         // looked up in all search lines.

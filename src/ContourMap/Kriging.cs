@@ -14,8 +14,8 @@ namespace ContourMap
     public SamplingData sampling_data;
     public GridGeometrization grid_geometrization;
     private VariogramModels variogram_models;
-    private MathNet.Numerics.LinearAlgebra.Matrix A; //克里金方程组系数矩阵
-    private MathNet.Numerics.LinearAlgebra.Matrix B; //克里金方程组结果矩阵
+    private MathNet.Numerics.LinearAlgebra.Matrix<double> A; //克里金方程组系数矩阵
+    private MathNet.Numerics.LinearAlgebra.Matrix<double> B; //克里金方程组结果矩阵
 
     public Kriging()
     {
@@ -74,12 +74,12 @@ namespace ContourMap
     private void SingleCalculate(Point point, SearchStrategy search_strategy)
     {
       SetupBMaxtrix(point, search_strategy);  //创建B矩阵
-      MathNet.Numerics.LinearAlgebra.Matrix results = Solve(); //解矩阵方程组
+      MathNet.Numerics.LinearAlgebra.Matrix<double> results = Solve(); //解矩阵方程组
       // Writes the result into the grid point returned by GetGridPoint, so the grid holds the
       // values after Start.
       point.Elevation = GetInterpolation(results, search_strategy);  //插值算法
     }
-    private double GetInterpolation(MathNet.Numerics.LinearAlgebra.Matrix x, SearchStrategy search_strategy)
+    private double GetInterpolation(MathNet.Numerics.LinearAlgebra.Matrix<double> x, SearchStrategy search_strategy)
     {
       double r = 0;
       // Only the first t_count entries are weights; the last row of the result is the Lagrange
@@ -97,7 +97,7 @@ namespace ContourMap
       int t_count = search_strategy.GetReferencePointCount();
       // The extra row and column hold the unbiasedness constraint: all 1 except the corner, which
       // is 0. For 3 points A is 4 × 4.
-      A = new MathNet.Numerics.LinearAlgebra.Matrix(t_count + 1, t_count + 1); //创建A矩阵
+      A = MathNet.Numerics.LinearAlgebra.Matrix<double>.Build.Dense(t_count + 1, t_count + 1); //创建A矩阵
       for (int j = 0; j < t_count + 1; j++) //矩阵行
       {
         for (int i = 0; i < t_count + 1; i++) //矩阵列
@@ -121,7 +121,7 @@ namespace ContourMap
     {
       //计算并设置B矩阵
       int t_count = search_strategy.GetReferencePointCount();
-      B = new MathNet.Numerics.LinearAlgebra.Matrix(t_count + 1, 1); //创建B矩阵
+      B = MathNet.Numerics.LinearAlgebra.Matrix<double>.Build.Dense(t_count + 1, 1); //创建B矩阵
       //得到B矩阵
       for (int j = 0; j < t_count + 1; j++) //矩阵行
       {
@@ -141,7 +141,7 @@ namespace ContourMap
 
     
 
-    private MathNet.Numerics.LinearAlgebra.Matrix Solve()
+    private MathNet.Numerics.LinearAlgebra.Matrix<double> Solve()
     {
       return A.Solve(B);
     }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ContourMap;
 using Utilities.Geometry;
 using Utilities.Dispose;
-using Utilities.Dispose.ResourceDispose_Visitor;
 
 namespace ContourMap
 {

@@ -7,7 +7,6 @@ namespace ContourMap
 
 	using Utilities.Drawing;
 	using Utilities.Dispose;
-	using Utilities.Language;
 	using Utilities.Geometry;
 
 	/// <summary>

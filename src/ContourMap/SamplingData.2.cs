@@ -9,12 +9,8 @@ namespace ContourMap
     /// <summary>
     /// Holds the sampled elevation points, with lazily cached bounds.
     /// </summary>
-    public class SamplingData : ResourceDispose
+    public partial class SamplingData : ResourceDispose
     {
-        public SamplingData() {
-            samplingdata_list = new List<SamplingPoint>();
-        }
-
         #region Property
 
         public double XMin
@@ -92,17 +88,7 @@ namespace ContourMap
             }
         }
 
-        public List<SamplingPoint> SamplingDataList
-        {
-            get { return samplingdata_list; }
-        }
-
         #endregion
-
-        public int GetSamplingCount()
-        {
-            return samplingdata_list.Count;
-        }
 
         /// <summary>
         /// Orders the points by Y, then by X within each run of equal Y.
@@ -175,37 +161,6 @@ namespace ContourMap
             }
         }
 
-        /// <summary>
-        /// An empty list returns min = int.MaxValue and max = int.MinValue, so min is greater than
-        /// max.
-        /// </summary>
-        public void GetRange(out double min_x, out double max_x, out double min_y, out double max_y)
-        {
-            min_x = min_y = int.MaxValue;
-            max_x = max_y = int.MinValue;
-
-            for (int i = 0; i < samplingdata_list.Count; i++)
-            {
-                SamplingPoint pt = samplingdata_list[i];
-                if (pt.X < min_x)
-                {
-                    min_x = pt.X;
-                }
-                if (pt.X > max_x)
-                {
-                    max_x = pt.X;
-                }
-                if (pt.Y < min_y)
-                {
-                    min_y = pt.Y;
-                }
-                if (pt.Y > max_y)
-                {
-                    max_y = pt.Y;
-                }
-            }
-        }
-
         #region Variable
 
         double x_min = int.MaxValue;
@@ -216,7 +171,7 @@ namespace ContourMap
 
         double y_max = int.MinValue;
 
-        protected List<SamplingPoint> samplingdata_list;
+        protected List<SamplingPoint> samplingdata_list { get { return SamplingDataList; } }
 
         #endregion
     }

@@ -14,7 +14,7 @@ namespace ContourMap
   /// 采样数据类
   /// </summary>
   [Serializable]
-  public class SamplingData:ResourceDispose
+  public partial class SamplingData:ResourceDispose
   {
     /// <summary>
     /// Not read by any method of this class; kept public so other code can use it as a constant.

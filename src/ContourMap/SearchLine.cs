@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Utilities.Geometry;
-using Utilities.Panel;
-using Utilities.Assert;
 using Utilities.Dispose;
-using Utilities.Dispose.ResourceDispose_Visitor;
 
 namespace ContourMap
 {

@@ -286,7 +286,7 @@ namespace ContourMap
 
                     for (int j = 0; j < borderline.Count; j++)
                     {
-                        Utilities.Geometry.Point point = borderline[j];
+                        Point point = borderline[j];
 
                         // A point shared by two border lines keeps the other line in borderline2;
                         // if several others share it, the last one found is kept.
