@@ -313,14 +313,14 @@ namespace ContourMap
 			// 读取数据到断层线结构数组
 			if (datatable != null)
 			{
-				// Rows with the same XID, one after another, form one line. An XID that comes back
+				// Rows with the same 线ID, one after another, form one line. A 线ID that comes back
 				// later starts a new line with the same id. Every line loaded here is given the
 				// ReverseFault type.
 				var id = -1;
 				FaultLine faultline = null;
 				for (int i = 0; i < datatable.Rows.Count; i++)
 				{
-					int value = int.Parse(datatable.Rows[i]["XID"].ToString());
+					int value = int.Parse(datatable.Rows[i]["线ID"].ToString());
 					double x = double.Parse(datatable.Rows[i]["横坐标"].ToString());
 					double y = double.Parse(datatable.Rows[i]["纵坐标"].ToString());
 					if (id != value)
