@@ -288,6 +288,7 @@ namespace ContourMap
 
 		public void CustomGetLevels(double min, double max, double interval)
 		{
+			levels_array_changed = levels_pen_changed = levels_brush_changed = true;
 			MinValue = min;
 			MaxValue = max;
 			IntervalValue = interval;

@@ -73,7 +73,7 @@ namespace ContourMap
 		public bool IsLinkNoteVisible
 		{
 			get { return is_link_note_visible; }
-			set { is_link_note_visible = value; }
+			set { is_link_note_visible = value; auto_link_note_changed = true; }
 		}
 		/// <summary>
 		/// 关联注记间隔距离
@@ -83,7 +83,7 @@ namespace ContourMap
 		public double LinkNoteInterval
 		{
 			get { return link_note_interval; }
-			set { link_note_interval = value; }
+			set { link_note_interval = value; auto_link_note_changed = true; }
 		}
 		#endregion
 		/// <summary>

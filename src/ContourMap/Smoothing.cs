@@ -50,6 +50,7 @@ namespace ContourMap
 			set
 			{
 				smoothing_way = value;
+				smoothing_changed = true;
 			}
 		}
 		
