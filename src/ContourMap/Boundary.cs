@@ -7,9 +7,11 @@ using Utilities.StringFormat;
 using System.Runtime.Serialization;
 using System.Data;
 using System.IO;
+using Utilities.Transform;
 
 namespace ContourMap
 {
+  [Serializable]
   public class Boundary : List<Point>
   {
     [NonSerialized]
@@ -116,13 +118,16 @@ namespace ContourMap
       sw.Close();
     }
     /// <summary>
-    /// Saves the current clip so ResetClip can restore it. Calls must be paired, and a second
-    /// SetClip before ResetClip overwrites the saved region.
+    /// Saves the current clip so ResetClip can restore it, then clips to the outline taken to
+    /// screen coordinates through matrix. Calls must be paired, and a second SetClip before
+    /// ResetClip overwrites the saved region.
     /// </summary>
-    public void SetClip(Graphics g)
+    public void SetClip(Graphics g, TransformMatrix matrix)
     {
       clip_region = g.Clip.Clone();
-      g.SetClip(Path, CombineMode.Intersect);
+      GraphicsPath screen_path = (GraphicsPath)Path.Clone();
+      screen_path.Transform(matrix.matrix);
+      g.SetClip(screen_path, CombineMode.Intersect);
     }
     public void ResetClip(Graphics g)
     {

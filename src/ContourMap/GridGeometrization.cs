@@ -615,6 +615,16 @@ namespace ContourMap
             x_interval = Width / (grid_point_column_count - 1);
             y_interval = Height / (grid_point_line_count - 1);
 
+            CreateGridPoints();
+            Logger.Instance.PrintLine(string.Format("LineCount={0},ColumnCount={1}", LineCount, ColumnCount));
+            Logger.Instance.PrintLine("GridGeometrization", Timer.Instance.Elapse(id_timer1));
+        }
+
+        /// <summary>
+        /// Makes the grid points from the range, the intervals and the counts.
+        /// </summary>
+        private void CreateGridPoints()
+        {
             // Row-major storage: point (i, j) sits at index i * ColumnCount + j. Line i is y,
             // column j is x.
             GridDataList = new List<GridPoint>(LineCount * ColumnCount);
@@ -639,8 +649,6 @@ namespace ContourMap
                     pt.jj = j;
                 }
             }
-            Logger.Instance.PrintLine(string.Format("LineCount={0},ColumnCount={1}", LineCount, ColumnCount));
-            Logger.Instance.PrintLine("GridGeometrization", Timer.Instance.Elapse(id_timer1));
         }
 
         /// <summary>
@@ -1192,6 +1200,7 @@ namespace ContourMap
                 }
                 i++;
             }
+            CreateGridPoints();
         }
 
         /// <summary>

@@ -84,6 +84,11 @@ namespace ContourMap
         /// </summary>
         private FaultLines			faultlines;
 
+        /// <summary>
+        /// 边界线
+        /// </summary>
+        private Boundary            boundary = new Boundary();
+
         [NonSerialized]
         protected List<Edge>        virtual_edge_search_list;
 
@@ -360,6 +365,12 @@ namespace ContourMap
             //核查各数据参数的修改情况
             bool pathsStatusChanged			= false;
             bool isolineStatusChanged		= false;
+
+            if (boundary_datatable_update)
+            {
+                boundary.Load(boundary_datatable);
+                boundary_datatable_update = false;
+            }
 
             //散点数据加载并格网化
             if (sampling_datatable_update || fault_datatable_update)
@@ -1354,6 +1365,12 @@ namespace ContourMap
         {
             this.Update();
 
+            bool clip = IsUseBoundary && boundary.Count > 0;
+            if (clip)
+            {
+                boundary.SetClip(g, matrix);
+            }
+
             DrawIsolines(g, matrix);
 
             DrawSamplingPoint( g, matrix );
@@ -1361,6 +1378,11 @@ namespace ContourMap
             if (IsDrawFaultLines && faultlines != null)
             {
                 faultlines.Draw(g, matrix);
+            }
+
+            if (clip)
+            {
+                boundary.ResetClip(g);
             }
         }
 
@@ -1521,15 +1543,19 @@ namespace ContourMap
 
 		public void Export(StreamWriter stream_writer)
 		{
+			sampling_data.Export(stream_writer);
+			GriddingGeometrization.Export1(stream_writer);
+			GriddingGeometrization.Export2(stream_writer);
 		}
 
 		public void Import(StreamReader stream_reader)
 		{
+			Clear();
 			sampling_data = new SamplingData();
-			GridGeometrization grid_geometrization = new GridGeometrization();
+			GriddingGeometrization = new GridGeometrization();
 			sampling_data.Import(stream_reader);
-			grid_geometrization.Import1(stream_reader);
-			grid_geometrization.Import2(stream_reader);
+			GriddingGeometrization.Import1(stream_reader);
+			GriddingGeometrization.Import2(stream_reader);
 			Triangulate();
 		}
 
@@ -2283,6 +2309,7 @@ namespace ContourMap
                 {
                     isoline.RemoveAt(isoline.cur_selected_index);
                     isoline.cur_selected_index = -1;
+                    isoline.invalidate = true;
                 }
             }
             return true;

@@ -578,8 +578,8 @@ namespace ContourMap
                         if (Lines.IsIntersect(cp1.point, cp2.point, p1, p2) == true)
                         {
                             // On a closed line, the closing edge is tested here, and the loop
-                            // breaks so the same pair is not marked again below.
-                            cp1.is_link_note = cp2.is_link_note = true;
+                            // breaks so the same edge is not labelled again below.
+                            this.LinkNoteList.Add(new LinkNote(this, i));
                             flag = true;
                             break;
 
@@ -592,7 +592,7 @@ namespace ContourMap
                 }
                 if (Lines.IsIntersect(cp1.point, cp2.point, p1, p2) == true)
                 {
-                    cp1.is_link_note = cp2.is_link_note = true;
+                    this.LinkNoteList.Add(new LinkNote(this, i));
                     flag = true;
                 }
                

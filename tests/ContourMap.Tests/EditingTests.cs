@@ -1,0 +1,100 @@
+using System.Drawing;
+using Xunit;
+using GeometryPoint = Utilities.Geometry.Point;
+
+namespace ContourMap.Tests
+{
+    /// <summary>
+    /// The mouse handlers as a host calls them after a Draw; world and screen points are the same
+    /// through the identity transform. Three levels keep the lines far apart.
+    /// </summary>
+    public class EditingTests
+    {
+        private static Isolines NewSparseMap()
+        {
+            Isolines map = MapTests.NewMap();
+            map.Update();
+            map.levels.CustomGetLevels(40, 100, 30);
+            MapTests.Render(map).Dispose();
+            return map;
+        }
+
+        private static GeometryPoint At(SubIsoline line, int index, double dx, double dy)
+        {
+            return new GeometryPoint(line[index].point.X + dx, line[index].point.Y + dy);
+        }
+
+        [Fact]
+        public void LineIsSelectedAndItsVertexDraggedAndDeleted()
+        {
+            Isolines map = NewSparseMap();
+            SubIsoline line = map.GetIsoline(70).GetSubIsoline(0);
+            GeometryPoint p = At(line, line.Count / 2, 0, 0);
+
+            Assert.True(map.OnMouseDoubleClick(p, p));
+            Assert.Same(line, map.cur_selected_subisoline);
+
+            Assert.True(map.OnMouseDown(p, p));
+            IsolinePoint picked = line.cur_selected_controlpoint;
+            Assert.NotNull(picked);
+            PointF old_vertex = picked.ToStdPoint();
+            GeometryPoint q = new GeometryPoint(picked.point.X + 10, picked.point.Y + 10);
+            Assert.True(map.OnMouseMove(q, q));
+            Assert.Equal(q.X, picked.point.X);
+            Assert.Equal(q.Y, picked.point.Y);
+            MapTests.Render(map).Dispose();
+
+            int count = line.Count;
+            Assert.True(map.OnMouseDoubleClick(q, q));
+            Assert.Equal(count - 1, line.Count);
+            Assert.DoesNotContain(picked, line);
+            // The line's path, which fills and hit tests use, has dropped the vertex.
+            Assert.DoesNotContain(line.Path.PathPoints, v => Near(v, old_vertex) || Near(v, q.ToPointF()));
+        }
+
+        private static bool Near(PointF a, PointF b)
+        {
+            return System.Math.Abs(a.X - b.X) < 0.01 && System.Math.Abs(a.Y - b.Y) < 0.01;
+        }
+
+        [Fact]
+        public void LabelsAreAddedMovedDeletedAndPlacedAcrossACut()
+        {
+            Isolines map = NewSparseMap();
+            map.link_notes.IsLinkNoteVisible = true;
+            map.IsEditLinkNote = true;
+            MapTests.Render(map).Dispose();
+            SubIsoline line = map.GetIsoline(70).GetSubIsoline(0);
+            Assert.Empty(line.LinkNoteList);
+
+            GeometryPoint p = At(line, line.Count / 3, 0.5, 0);
+            Assert.True(map.OnMouseDoubleClick(p, p));
+            LinkNote note = Assert.Single(line.LinkNoteList);
+            MapTests.Render(map).Dispose();
+
+            Assert.True(map.OnMouseDown(p, p));
+            Assert.Same(note, map.cur_selected_link_note);
+            int target = 2 * line.Count / 3;
+            GeometryPoint q = At(line, target, 0, 0);
+            Assert.True(map.OnMouseMove(q, q));
+            Assert.InRange(note.control_point_index, target - 1, target);
+            MapTests.Render(map).Dispose();
+
+            Assert.True(map.OnMouseDoubleClick(q, q));
+            Assert.Empty(line.LinkNoteList);
+
+            RectangleF extent = map.GetRectangle();
+            Assert.True(map.AddIsolineNote(new Point(extent.Left, 200), new Point(extent.Right, 200)));
+            int labels = 0;
+            foreach (double elevation in new double[] { 40, 70, 100 })
+            {
+                Isoline isoline = map.GetIsoline(elevation);
+                for (int i = 0; i < isoline.GetSubIsolineCount(); i++)
+                {
+                    labels += isoline.GetSubIsoline(i).LinkNoteList.Count;
+                }
+            }
+            Assert.Equal(3, labels);
+        }
+    }
+}
