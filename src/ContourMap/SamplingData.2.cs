@@ -136,7 +136,7 @@ namespace ContourMap
                 {
                     // Adds the run's first point once, then each further equal-Y point, so a run
                     // of n points holds n entries.
-                    if(tmp.Count == 0 || tmp.Last.Value != pt)
+                    if(tmp.Count == 0)
                         tmp.AddLast(pt);
 
                     if(tmp.Last.Value != e)

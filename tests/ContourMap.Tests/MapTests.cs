@@ -131,11 +131,16 @@ namespace ContourMap.Tests
         [Fact]
         public void UpdateTracesIsolinesAtTheirElevationsWithinTheExtent()
         {
-            Isolines map = NewMap();
+            // A point of zero value only widens the extent; one on an axis is dropped.
+            DataTable dt = SamplingTable();
+            dt.Rows.Add("E", 330.0, 320.0, 0.0);
+            dt.Rows.Add("N", 0.0, 50.0, 70.0);
+            Isolines map = new Isolines();
+            map.SamplingDataTable = dt;
             map.Update();
 
             RectangleF extent = map.GetRectangle();
-            Assert.True(extent.Left < 100 && extent.Top < 100 && extent.Right > 307 && extent.Bottom > 305);
+            Assert.True(extent.Left < 100 && extent.Left > 80 && extent.Top < 100 && extent.Right > 330 && extent.Bottom > 320);
             Assert.Equal(100 * map.GriddingGeometrization.ColumnCount, map.GriddingGeometrization.GridDataList.Count);
 
             int points = 0;
