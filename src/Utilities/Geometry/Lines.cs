@@ -126,22 +126,12 @@ namespace Utilities.Geometry
         }
 
         /// <summary>
-        /// Where the vertical line at x crosses the segment a-b: y, and lambda as above.
+        /// Where the vertical line at x crosses the segment a-b: y, and lambda as above. It is the
+        /// horizontal case with x and y swapped.
         /// </summary>
         public static bool VerticalLineAndLine(Point a, Point b, double x, ref double y, ref double lambda)
         {
-            if (a.X == b.X)
-            {
-                return false;
-            }
-            double t = (x - a.X) / (b.X - a.X);
-            if (t < 0 || t > 1)
-            {
-                return false;
-            }
-            y = a.Y + t * (b.Y - a.Y);
-            lambda = t;
-            return true;
+            return HorizontalLineAndLine(new Point(a.Y, a.X), new Point(b.Y, b.X), x, ref y, ref lambda);
         }
 
         /// <summary>
