@@ -22,29 +22,13 @@ namespace ContourMap.Tests
             using (Bitmap clipped = MapTests.Render(map))
             {
                 Assert.False(MapTests.IsWhite(clipped.GetPixel(150, 200)));
-                Assert.Equal(0, MapTests.Count(clipped, c => !MapTests.IsWhite(c)) - CountLeftOf(clipped, 201));
+                Assert.Equal(0, MapTests.Count(clipped, c => !MapTests.IsWhite(c), 201));
             }
             map.IsUseBoundary = false;
             using (Bitmap whole = MapTests.Render(map))
             {
                 Assert.False(MapTests.IsWhite(whole.GetPixel(260, 200)));
             }
-        }
-
-        private static int CountLeftOf(Bitmap bitmap, int right)
-        {
-            int count = 0;
-            for (int x = 0; x < right; x++)
-            {
-                for (int y = 0; y < bitmap.Height; y++)
-                {
-                    if (!MapTests.IsWhite(bitmap.GetPixel(x, y)))
-                    {
-                        count++;
-                    }
-                }
-            }
-            return count;
         }
     }
 }

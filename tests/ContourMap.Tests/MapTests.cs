@@ -59,10 +59,13 @@ namespace ContourMap.Tests
             return bitmap;
         }
 
-        internal static int Count(Bitmap bitmap, Func<Color, bool> test)
+        /// <summary>
+        /// The pixels that pass test, in the columns from from_x on.
+        /// </summary>
+        internal static int Count(Bitmap bitmap, Func<Color, bool> test, int from_x = 0)
         {
             int count = 0;
-            for (int x = 0; x < bitmap.Width; x++)
+            for (int x = from_x; x < bitmap.Width; x++)
             {
                 for (int y = 0; y < bitmap.Height; y++)
                 {
