@@ -57,12 +57,20 @@ namespace ContourMap
 		public int MeanValueSmoothingDegree
 		{
 			get { return mean_value_smoothing_degree; }
-			set { mean_value_smoothing_degree = value; }
+			set
+			{
+				mean_value_smoothing_degree = value;
+				smoothing_changed = true;
+			}
 		}
 		public int ReduceFactor
 		{
 			get { return reduce_factor; }
-			set { reduce_factor = value; }
+			set
+			{
+				reduce_factor = value;
+				smoothing_changed = true;
+			}
 		}
 
 		

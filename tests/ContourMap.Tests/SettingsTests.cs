@@ -10,7 +10,7 @@ namespace ContourMap.Tests
     public class SettingsTests
     {
         [Fact]
-        public void SmoothingWayChangesTheDrawnLines()
+        public void SmoothingSettingsChangeTheDrawnLines()
         {
             Isolines map = MapTests.NewMap();
             using (Bitmap plain = MapTests.Render(map))
@@ -18,11 +18,21 @@ namespace ContourMap.Tests
                 map.smoothing.SmoothingWay = Smoothing.eSmoothingWay.eMeanValue;
                 using (Bitmap mean = MapTests.Render(map))
                 {
+                    map.smoothing.MeanValueSmoothingDegree = 30;
+                    using (Bitmap smoother = MapTests.Render(map))
+                    {
+                        Assert.True(MapTests.Differences(plain, mean) > 0);
+                        Assert.True(MapTests.Differences(mean, smoother) > 0);
+                    }
                     map.smoothing.SmoothingWay = Smoothing.eSmoothingWay.eBspline;
                     using (Bitmap spline = MapTests.Render(map))
                     {
-                        Assert.True(MapTests.Differences(plain, mean) > 0);
-                        Assert.True(MapTests.Differences(mean, spline) > 0);
+                        map.smoothing.ReduceFactor = 6;
+                        using (Bitmap reduced = MapTests.Render(map))
+                        {
+                            Assert.True(MapTests.Differences(mean, spline) > 0);
+                            Assert.True(MapTests.Differences(spline, reduced) > 0);
+                        }
                     }
                 }
                 map.smoothing.SmoothingWay = Smoothing.eSmoothingWay.eNone;
