@@ -92,13 +92,13 @@ namespace ContourMap
         public IsolinePoint cur_selected_controlpoint;
         private bool use_path = false;//使用路径来绘制
         [NonSerialized]
-        protected GraphicsPath path;//缓存的平滑路径
+        protected internal GraphicsPath path;//缓存的平滑路径
         public GraphicsPath Path
         {
             get
             {
-                // The path is rebuilt on every read while invalidate is set. Nothing in this class
-                // clears the flag, so once it is set, each read allocates a new path.
+                // The path is rebuilt on every read while invalidate is set. The fill pass of Draw
+                // clears the flag and drops the path, so the next read builds it from the vertices.
                 if (path == null || invalidate == true)
                 {
                     path = new GraphicsPath();

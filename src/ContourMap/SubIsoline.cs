@@ -294,8 +294,8 @@ namespace ContourMap
 
         /// <summary>
         /// Two passes: first mark every region that touches a changed sub-isoline, then clear the
-        /// sub-isoline flags. Clearing in one pass would hide a change from a later region sharing
-        /// that sub-isoline.
+        /// sub-isoline flags and drop their cached paths, which are then rebuilt on the next read.
+        /// Clearing in one pass would hide a change from a later region sharing that sub-isoline.
         /// </summary>
         private void CheckAllRegionInvalidate()
         {
@@ -327,6 +327,7 @@ namespace ContourMap
                         if (subIsoline.invalidate)
                         {
                             subIsoline.invalidate = false;
+                            subIsoline.path = null;
                         }
                     }
                 }

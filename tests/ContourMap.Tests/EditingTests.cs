@@ -29,26 +29,37 @@ namespace ContourMap.Tests
         {
             Isolines map = NewSparseMap();
             SubIsoline line = map.GetIsoline(70).GetSubIsoline(0);
-            GeometryPoint p = At(line, line.Count / 2, 0, 0);
+            int index = line.Count / 2;
+            GeometryPoint p = At(line, index, 0, 0);
+            // 30 units across the line, beyond the 40-unit hit pen around its old path.
+            double dx = line[index + 1].point.X - line[index - 1].point.X;
+            double dy = line[index + 1].point.Y - line[index - 1].point.Y;
+            double norm = System.Math.Sqrt(dx * dx + dy * dy);
+            GeometryPoint q = At(line, index, -30 * dy / norm, 30 * dx / norm);
+            Assert.False(line.Path.IsOutlineVisible(q.ToPointF(), new Pen(Color.Black, 40)));
 
             Assert.True(map.OnMouseDoubleClick(p, p));
             Assert.Same(line, map.cur_selected_subisoline);
-
+            MapTests.Render(map).Dispose();
             Assert.True(map.OnMouseDown(p, p));
             IsolinePoint picked = line.cur_selected_controlpoint;
             Assert.NotNull(picked);
             PointF old_vertex = picked.ToStdPoint();
-            GeometryPoint q = new GeometryPoint(picked.point.X + 10, picked.point.Y + 10);
+            MapTests.Render(map).Dispose();
             Assert.True(map.OnMouseMove(q, q));
             Assert.Equal(q.X, picked.point.X);
             Assert.Equal(q.Y, picked.point.Y);
             MapTests.Render(map).Dispose();
 
+            // A host's double-click begins with a press at the same place.
             int count = line.Count;
+            Assert.True(map.OnMouseDown(q, q));
+            MapTests.Render(map).Dispose();
             Assert.True(map.OnMouseDoubleClick(q, q));
             Assert.Equal(count - 1, line.Count);
             Assert.DoesNotContain(picked, line);
-            // The line's path, which fills and hit tests use, has dropped the vertex.
+            MapTests.Render(map).Dispose();
+            // The line's path, which the hit test uses, has dropped the vertex.
             Assert.DoesNotContain(line.Path.PathPoints, v => Near(v, old_vertex) || Near(v, q.ToPointF()));
         }
 
