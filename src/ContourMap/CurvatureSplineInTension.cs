@@ -306,8 +306,8 @@ namespace ContourMap
                 for (int i = 1; i < arrayx.Length; i++)
                 {
                     GridPoint gp = grid_geometrization.GetGridPoint(end_point_index_i + arrayx[i], end_point_index_j + arrayy[i]);
-                    // Corners that fall off the grid do not count against is_full. However, the
-                    // adding loop below calls GetGridPoint again and dereferences every corner.
+                    // Corners that fall off the grid do not count against is_full, and the adding
+                    // loop below leaves them out of the rectangle.
                     if (gp != null)
                     {
                         if (!cnels.IsConnection(grid_point, gp))
@@ -339,6 +339,10 @@ namespace ContourMap
                         for (int i = 0; i < arrayx.Length; i++)
                         {
                             GridPoint gp = this.grid_geometrization.GetGridPoint(end_point_index_i + arrayx[i], end_point_index_j + arrayy[i]);
+                            if (gp == null)
+                            {
+                                continue;
+                            }
                             // Each corner keeps a single rectangle reference. A later rectangle
                             // that shares a corner overwrites it.
                             gp.FaultEndPointRectangle = fault_endpoint_rectangle;
@@ -766,6 +770,10 @@ namespace ContourMap
                                 int ii = grid_point.ii + CenterNearbyGridPoints.ii_nearpoint_index[k];
                                 int jj = grid_point.jj + CenterNearbyGridPoints.jj_nearpoint_index[k];
                                 GridPoint near_grid_point = grid_geometrization.GetGridPoint(ii, jj);
+                                if (near_grid_point == null)
+                                {
+                                    continue;
+                                }
                                 bool change_to_negtive = true;
 
                                 if (near_grid_point.VirtualPointList != null)
@@ -994,9 +1002,7 @@ namespace ContourMap
                         {
                             if (arrays.IndexOf(virtual_point.GridPointList[j]) != -1)
                             {
-                                // Assigns a signed value rather than the maximum. This can lower
-                                // the convergence measure.
-                                previous_precision = elevation - virtual_point.Elevation;
+                                previous_precision = Math.Max(previous_precision, Math.Abs(elevation - virtual_point.Elevation));
                                 break;
                             }
                         }

@@ -170,13 +170,17 @@ namespace ContourMap {
         #region //IEquatable 借口
         public bool Equals(Edge other)
         {
-            // Equality ignores direction, so (a, b) equals (b, a). GetHashCode is not overridden,
-            // which means hashed collections will not treat such edges as equal.
+            // Equality ignores direction, so (a, b) equals (b, a); GetHashCode ignores it too.
             if ((this.p1 == other.p2 && this.p2 == other.p1))
             {
                 return true;
             }
             return (this.p1 == other.p1 && this.p2 == other.p2);
+        }
+
+        public override int GetHashCode()
+        {
+            return this.p1 ^ this.p2;
         }
         #endregion //IEquatable 借口
 

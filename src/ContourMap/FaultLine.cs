@@ -39,7 +39,7 @@ namespace ContourMap
         public void Dispose()
         {
             this.Dispose(true);
-            GC.SuppressFinalize(true);
+            GC.SuppressFinalize(this);
         }
 
         protected virtual void Dispose(Boolean disposing)
@@ -189,9 +189,10 @@ namespace ContourMap
                 matrix.WorldToScreen(point_array);
             }
 
-            System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.Red, 3);
-
-            g.DrawLines(pen, Point.ToPointFArray(point_array));
+            using (System.Drawing.Pen pen = new System.Drawing.Pen(System.Drawing.Color.Red, 3))
+            {
+                g.DrawLines(pen, Point.ToPointFArray(point_array));
+            }
         }
 
         private Point[] ToPointArray(int index, int count)

@@ -1469,6 +1469,9 @@ namespace ContourMap
                 {
                     g.FillEllipse(sbrush, (float)pt.X - 4, (float)pt.Y - 4, 8.0f, 8.0f);
                 }
+                sbrush.Dispose();
+                sbrush1.Dispose();
+                font.Dispose();
             }
             for (int i = 0; i < EdgeList.Count; i++)
             {
@@ -1478,7 +1481,7 @@ namespace ContourMap
                     Point p1 = GridDataList[e.p1];
                     Point p2 = GridDataList[e.p2];
 
-                    Point[] pp = new Point[2];
+                    Point[] pp = new Point[] { new Point(), new Point() };
                     pp[0].X = p1.X;
                     pp[0].Y = p1.Y;
                     pp[1].X = p2.X;
@@ -1487,7 +1490,10 @@ namespace ContourMap
                     {
                         matrix.WorldToScreen(pp);
                     }
-                    g.DrawLine(new Pen(Color.Blue), (float)pp[0].X, (float)pp[0].Y, (float)pp[1].X, (float)pp[1].Y);
+                    using (Pen pen = new Pen(Color.Blue))
+                    {
+                        g.DrawLine(pen, (float)pp[0].X, (float)pp[0].Y, (float)pp[1].X, (float)pp[1].Y);
+                    }
                 }
             }
         }

@@ -180,7 +180,7 @@ namespace ContourMap
 		public void Dispose()
 		{
 			Dispose(true);
-			GC.SuppressFinalize(true);
+			GC.SuppressFinalize(this);
 		}
 
 		protected virtual void Dispose(bool disposing)
@@ -257,9 +257,9 @@ namespace ContourMap
 			double max = isolines.GriddingGeometrization.ElevationMaxValue;
 
 			// Ceiling makes the interval a whole number; e.g. range 0..95 with 10 levels gives
-			// 9.5, rounded up to 10. When the range is smaller than the level count this still
-			// yields 1, and a zero range gives an interval of 0.
-			IntervalValue = Math.Ceiling((max - min) / isolines.GriddingGeometrization.LevelCount);
+			// 9.5, rounded up to 10. When the range is smaller than the level count, a zero range
+			// included, the interval is 1.
+			IntervalValue = Math.Max(1, Math.Ceiling((max - min) / isolines.GriddingGeometrization.LevelCount));
 
 			List<double> elevation_list = new List<double>();
 			// The first level is min rounded toward zero to a multiple of the interval; e.g. min
@@ -295,8 +295,8 @@ namespace ContourMap
 
 			List<double> elevation_list = new List<double>();
 			// The step is added repeatedly, so floating-point drift can drop or add the final
-			// level near max; a zero or negative interval never ends the loop.
-			for(var i = min; i <= max; i += interval)
+			// level near max; a zero or negative interval gives no levels.
+			for(var i = min; i <= max && interval > 0; i += interval)
 			{
 				elevation_list.Add(i);
 			}
@@ -393,7 +393,7 @@ namespace ContourMap
 			}
 
 			//Colors
-			for(int i = 0; i < Count;i ++)
+			for(int i = 0; i < Count && i < other.Count;i ++)
 			{
 				Level level = this[i];
 
@@ -488,7 +488,7 @@ namespace ContourMap
 		public void Dispose()
 		{
 			Dispose(true);
-			GC.SuppressFinalize(true);
+			GC.SuppressFinalize(this);
 		}
 
 		protected virtual void Dispose(bool disposing)

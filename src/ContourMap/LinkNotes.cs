@@ -92,14 +92,14 @@ namespace ContourMap
 		public bool auto_link_note_changed = false;
 
 		/// <summary>
-		/// Shallow copy: the clone shares the same Font object, so disposing either instance
-		/// disposes the font the other still holds. auto_link_note_changed is not copied.
+		/// The clone gets its own copy of the font, so disposing either instance leaves the other's
+		/// font usable. auto_link_note_changed is not copied.
 		/// </summary>
 		public LinkNotes Clone()
 		{
 			LinkNotes ln = new LinkNotes(this.isolines);
 			ln.link_note_decimal_precision_format = this.link_note_decimal_precision_format;
-			ln.link_note_font = this.link_note_font;
+			ln.link_note_font = (Font)this.link_note_font?.Clone();
 			ln.link_note_font_color = this.link_note_font_color;
 			ln.is_link_note_visible = this.is_link_note_visible;
 			ln.link_note_interval = this.link_note_interval;

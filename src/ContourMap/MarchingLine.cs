@@ -39,7 +39,7 @@ namespace ContourMap
 
 		public Boolean IsEmptyOutline()
 		{
-			return true;
+			return _path.PointCount == 0;
 		}
 		
 		public void Clear()
@@ -49,54 +49,78 @@ namespace ContourMap
 		}
 
 		/// <summary>
-		/// The path keeps growing, so each union also re-adds every earlier shape.
+		/// The path keeps every shape for the outline; the region takes or loses only the new one.
 		/// </summary>
 		public void AddRectangle(RectangleF rectangle)
 		{
 			_path.AddRectangle(rectangle);
-			_region.Union(_path);
+			_region.Union(rectangle);
 		}
 
 		public void AddEllipse(RectangleF rectangle)
 		{
 			_path.AddEllipse(rectangle);
-			_region.Union(_path);
+			using (GraphicsPath shape = new GraphicsPath())
+			{
+				shape.AddEllipse(rectangle);
+				_region.Union(shape);
+			}
 		}
 
 		public void AddPolygon(PointF[] points)
 		{
-			_path.AddPolygon(points);			
-			_region.Union(_path);
+			_path.AddPolygon(points);
+			using (GraphicsPath shape = new GraphicsPath())
+			{
+				shape.AddPolygon(points);
+				_region.Union(shape);
+			}
 		}
 
 		public void AddLines(PointF[] points)
 		{
-			_path.AddLines(points);			
-			_region.Union(_path);
+			_path.AddLines(points);
+			using (GraphicsPath shape = new GraphicsPath())
+			{
+				shape.AddLines(points);
+				_region.Union(shape);
+			}
 		}
 
 		public void RemoveRectangle(RectangleF rectangle)
 		{
 			_path.AddRectangle(rectangle);
-			_region.Exclude(_path);
+			_region.Exclude(rectangle);
 		}
 
 		public void RemoveEllipse(RectangleF rectangle)
 		{
 			_path.AddEllipse(rectangle);
-			_region.Exclude(_path);
+			using (GraphicsPath shape = new GraphicsPath())
+			{
+				shape.AddEllipse(rectangle);
+				_region.Exclude(shape);
+			}
 		}
 
 		public void RemovePolygon(PointF[] points)
 		{
 			_path.AddPolygon(points);
-			_region.Exclude(_path);
+			using (GraphicsPath shape = new GraphicsPath())
+			{
+				shape.AddPolygon(points);
+				_region.Exclude(shape);
+			}
 		}
 
 		public void RemoveLines(PointF[] points)
 		{
 			_path.AddLines(points);
-			_region.Exclude(_path);
+			using (GraphicsPath shape = new GraphicsPath())
+			{
+				shape.AddLines(points);
+				_region.Exclude(shape);
+			}
 		}
 
 		public GraphicsPath WidenOutline()
@@ -105,7 +129,10 @@ namespace ContourMap
             if (_path.PointCount > 0)
             {
                 path2.AddPath(_path, false);
-                path2.Widen(new Pen(Color.White, 2.0f));
+                using (Pen pen = new Pen(Color.White, 2.0f))
+                {
+                    path2.Widen(pen);
+                }
             }
             return path2;
 		}
@@ -115,7 +142,8 @@ namespace ContourMap
 			if (IsEmptyOutline())
 				return;
 			if(IsFillRegion)
-				graphics.FillRegion(new SolidBrush(Color.FromArgb(128, 0, 0, 255)), this.Region);
+				using (SolidBrush fill = new SolidBrush(Color.FromArgb(128, 0, 0, 255)))
+					graphics.FillRegion(fill, this.Region);
 
 			Pen pen = new Pen(Color.Red, 1);
 			pen.DashStyle = DashStyle.Dash;
@@ -128,12 +156,19 @@ namespace ContourMap
             bg = Graphics.FromImage(bitmap);
 			bg.Clear(Color.Magenta);
 			
-			bg.DrawPath(new Pen(Color.Black), this.WidenOutline());
-			bg.DrawPath(pen, this.WidenOutline());
-			bg.FillRegion(new SolidBrush(Color.Magenta), this.Region);
+			using (Pen black = new Pen(Color.Black))
+			using (GraphicsPath outline = this.WidenOutline())
+			using (SolidBrush magenta = new SolidBrush(Color.Magenta))
+			{
+				bg.DrawPath(black, outline);
+				bg.DrawPath(pen, outline);
+				bg.FillRegion(magenta, this.Region);
+			}
 			bitmap.MakeTransparent(Color.Magenta);
 			graphics.DrawImageUnscaled(bitmap, 0, 0);
-
+			bg.Dispose();
+			bitmap.Dispose();
+			pen.Dispose();
 		}
 		
 		/// <summary>

@@ -27,7 +27,7 @@ namespace ContourMap
         public void Dispose()
         {
             this.Dispose(true);
-            GC.SuppressFinalize(true);
+            GC.SuppressFinalize(this);
         }
 
         protected virtual void Dispose(Boolean disposing)

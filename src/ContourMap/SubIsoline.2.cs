@@ -130,10 +130,10 @@ namespace ContourMap
         {
             get
             {
-                // The minimum is only ever lowered from its stored value, never reset. After
-                // points move to a larger X, the old and smaller minimum is still returned.
+                // Recomputed from the current points while invalidate is set.
                 if (_XMinValue == double.MaxValue || invalidate == true)
                 {
+                    _XMinValue = double.MaxValue;
                     //首先计算出 最小的 x值 
                     for (int i = 0; i < this.Count; i++)
                     {
@@ -148,14 +148,14 @@ namespace ContourMap
             }
 
         }
-        protected double length = double.MinValue;
+        protected internal double length = double.MinValue;
         public double Length
         {
             get
             {
-                // The length is computed once and cached. Nothing in this class resets it, so
-                // edits made after the first read do not change the result.
-                if (length == double.MinValue)
+                // The length is cached. It is recomputed from the current points while invalidate
+                // is set, and after the fill pass of Draw drops it.
+                if (length == double.MinValue || invalidate == true)
                 {
                     length = 0.0;
                     int max_index = this.Count - 1;
@@ -167,16 +167,12 @@ namespace ContourMap
                     {
                         IsolinePoint p1 = this[(i) % this.Count];
                         IsolinePoint p2 = this[(i + 1) % this.Count];
-                        double dist = Lines.TwoPointDistance2(p1.point, p2.point);
+                        double dist = Lines.TwoPointDistance(p1.point, p2.point);
                         length += dist;
                     }
                     // A closed line walks all Count edges, including the one from the last point
-                    // back to the first. The sum is then halved. For example, a closed 4-point
-                    // square with sides of 10 gives 40, then 20.
-                    if (this.IsClosed)
-                    {
-                        length /= 2;
-                    }
+                    // back to the first. For example, a closed 4-point square with sides of 10
+                    // gives 40.
                     
 
                 }
@@ -236,9 +232,9 @@ namespace ContourMap
                 {
                     this.Clear();
                 }
-                // The source objects themselves are added, not copies. Later edits to point
-                // positions, such as MoveToControlPoint, change the saved originals as well.
-                this.Add(this.SourceIsolinePointList[i]);
+                // Copies are added, so later edits to point positions, such as
+                // MoveToControlPoint, leave the saved originals as they are.
+                this.Add(this.SourceIsolinePointList[i].Clone());
             }
         }
 
@@ -337,7 +333,7 @@ namespace ContourMap
                 this.Clear();
                 for (int i = 0; i < list.Count; i++)
                 {
-                    this.Add(list[i]);
+                    this.Add(list[i].Clone());
                 }
             }
             else if (source.Count > 10)
@@ -366,7 +362,7 @@ namespace ContourMap
                 this.Clear();
                 for (int i = 0; i < list.Count; i++)
                 {
-                    this.Add(list[i]);
+                    this.Add(list[i].Clone());
                 }
             }
             // When the source has 10 points or fewer, the points are left as they are, but the
@@ -653,8 +649,8 @@ namespace ContourMap
             }
             if (cur_selected_controlpoint != null)
             {
-                // The point object is changed in place. Because Restore shares objects with the
-                // source list, the move can also change the saved original.
+                // The point object is changed in place. Restore and ReduceControlPoint put copies
+                // of the saved originals in the line, so those stay as they are.
                 cur_selected_controlpoint.point.X = point.X;
                 cur_selected_controlpoint.point.Y = point.Y;
                 this.invalidate = true;

@@ -119,14 +119,13 @@ namespace ContourMap
         }
 
         /// <summary>
-        /// Sorts by the first sub-isoline's XMinValue; the difference is truncated to int, so gaps
-        /// below 1 compare as equal. The list must not be empty.
+        /// Sorts by the first sub-isoline's XMinValue. The list must not be empty.
         /// </summary>
         public static int XMinValueComparer(FillingRegion region1, FillingRegion region2)
         {
             if (region1.subisolineToRegionList[0].subisoline != null && region2.subisolineToRegionList[0].subisoline != null)
             {
-                return (int)(region1.subisolineToRegionList[0].subisoline.XMinValue - region2.subisolineToRegionList[0].subisoline.XMinValue);
+                return region1.subisolineToRegionList[0].subisoline.XMinValue.CompareTo(region2.subisolineToRegionList[0].subisoline.XMinValue);
             }
             return 0;
         }
@@ -221,8 +220,11 @@ namespace ContourMap
                     path.CloseFigure();
                 }
             }
-            // The Region is built again after every path rebuild; the earlier Region is replaced,
-            // not disposed.
+            // The Region is built again after every path rebuild; the earlier Region is disposed.
+            if (region != null)
+            {
+                region.Dispose();
+            }
             region = new System.Drawing.Region(path);
         }
 
@@ -281,9 +283,11 @@ namespace ContourMap
                     {
                         // The cached region is in world coordinates; a clone is transformed so the
                         // cache stays untransformed.
-                        System.Drawing.Region clone = fillregion.Region.Clone();
-                        clone.Transform(matrix.matrix);
-                        g.FillRegion(fillregion.isoline.brush.ToBrush(), clone);
+                        using (System.Drawing.Region clone = fillregion.Region.Clone())
+                        {
+                            clone.Transform(matrix.matrix);
+                            g.FillRegion(fillregion.isoline.brush.ToBrush(), clone);
+                        }
                     }
                     catch (Exception e)
                     {
@@ -294,7 +298,8 @@ namespace ContourMap
 
         /// <summary>
         /// Two passes: first mark every region that touches a changed sub-isoline, then clear the
-        /// sub-isoline flags and drop their cached paths, which are then rebuilt on the next read.
+        /// sub-isoline flags and drop their cached paths and lengths, which are then rebuilt on the
+        /// next read.
         /// Clearing in one pass would hide a change from a later region sharing that sub-isoline.
         /// </summary>
         private void CheckAllRegionInvalidate()
@@ -328,6 +333,7 @@ namespace ContourMap
                         {
                             subIsoline.invalidate = false;
                             subIsoline.path = null;
+                            subIsoline.length = double.MinValue;
                         }
                     }
                 }
@@ -350,7 +356,7 @@ namespace ContourMap
         public void Dispose()
         {
             this.Dispose(true);
-            GC.SuppressFinalize(true);
+            GC.SuppressFinalize(this);
         }
 
         protected virtual void Dispose(Boolean disposing)

@@ -63,6 +63,49 @@ namespace ContourMap.Tests
             Assert.DoesNotContain(line.Path.PathPoints, v => Near(v, old_vertex) || Near(v, q.ToPointF()));
         }
 
+        private static double Polyline(SubIsoline line)
+        {
+            double length = 0;
+            for (int i = 0; i + 1 < line.Count; i++)
+            {
+                length += Utilities.Geometry.Lines.TwoPointDistance(line[i].point, line[i + 1].point);
+            }
+            return length;
+        }
+
+        [Fact]
+        public void DraggedLineKeepsItsLengthCurrentAndSmoothingStartsFromTheTracedPoints()
+        {
+            Isolines map = NewSparseMap();
+            SubIsoline line = map.GetIsoline(70).GetSubIsoline(0);
+            Assert.Equal(Polyline(line), line.Length, 6);
+            GeometryPoint p = At(line, line.Count / 2, 0, 0);
+            Assert.True(map.OnMouseDoubleClick(p, p));
+            MapTests.Render(map).Dispose();
+            Assert.True(map.OnMouseDown(p, p));
+            int picked = line.cur_selected_index;
+            GeometryPoint traced = At(line, picked, 0, 0);
+            MapTests.Render(map).Dispose();
+            GeometryPoint q = At(line, picked, 0, 20);
+            Assert.True(map.OnMouseMove(q, q));
+            MapTests.Render(map).Dispose();
+            Assert.Equal(Polyline(line), line.Length, 6);
+            // Without fills, the next Draw leaves the line marked as changed.
+            map.IsFilled = false;
+            MapTests.Render(map).Dispose();
+            q = At(line, picked, 0, 20);
+            Assert.True(map.OnMouseMove(q, q));
+            MapTests.Render(map).Dispose();
+            Assert.Equal(Polyline(line), line.Length, 6);
+
+            map.smoothing.SmoothingWay = Smoothing.eSmoothingWay.eMeanValue;
+            MapTests.Render(map).Dispose();
+            map.smoothing.SmoothingWay = Smoothing.eSmoothingWay.eNone;
+            MapTests.Render(map).Dispose();
+            Assert.Equal(traced.X, line[picked].point.X);
+            Assert.Equal(traced.Y, line[picked].point.Y);
+        }
+
         private static bool Near(PointF a, PointF b)
         {
             return System.Math.Abs(a.X - b.X) < 0.01 && System.Math.Abs(a.Y - b.Y) < 0.01;

@@ -55,6 +55,13 @@ namespace ContourMap.Tests
                 }
             }
             Assert.True(stopped > 2);
+
+            // The grid's own view draws with the fault edges on it.
+            using (Bitmap grid = new Bitmap(400, 400))
+            using (Graphics g = Graphics.FromImage(grid))
+            {
+                map.GriddingGeometrization.Draw(g, new Utilities.Transform.TransformMatrix());
+            }
         }
     }
 }

@@ -89,5 +89,40 @@ namespace ContourMap.Tests
             Assert.Equal(1, data.XMin);
             Assert.Equal(3, data.YMax);
         }
+
+        [Fact]
+        public void ClosedLineLengthIsItsPerimeter()
+        {
+            SubIsoline square = new SubIsoline();
+            square.IsClosed = true;
+            foreach (GeometryPoint corner in new[] { P(0, 0), P(10, 0), P(10, 10), P(0, 10) })
+            {
+                square.Add(new IsolinePoint(5, corner));
+            }
+            Assert.Equal(40, square.Length, 6);
+        }
+
+        [Fact]
+        public void SelectionRegionTakesAndLosesOnlyTheShapeGivenAndIsPainted()
+        {
+            MarchingLine selection = new MarchingLine();
+            Assert.True(selection.IsEmptyOutline());
+            selection.AddRectangle(new RectangleF(0, 0, 100, 100));
+            selection.RemoveEllipse(new RectangleF(80, 40, 40, 20));
+            Assert.True(selection.Region.IsVisible(20, 20));
+            Assert.False(selection.Region.IsVisible(85, 50));
+            selection.AddPolygon(new[] { new PointF(200, 0), new PointF(300, 0), new PointF(300, 100) });
+            Assert.False(selection.Region.IsVisible(85, 50));
+            Assert.False(selection.Region.IsVisible(110, 50));
+            Assert.True(selection.Region.IsVisible(290, 10));
+
+            using (Bitmap bitmap = new Bitmap(400, 200))
+            using (Graphics g = Graphics.FromImage(bitmap))
+            {
+                g.Clear(Color.White);
+                selection.OnPaint(g);
+                Assert.True(MapTests.Count(bitmap, c => !MapTests.IsWhite(c)) > 0);
+            }
+        }
     }
 }
