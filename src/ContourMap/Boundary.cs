@@ -124,10 +124,16 @@ namespace ContourMap
     /// </summary>
     public void SetClip(Graphics g, TransformMatrix matrix)
     {
-      clip_region = g.Clip.Clone();
-      GraphicsPath screen_path = (GraphicsPath)Path.Clone();
-      screen_path.Transform(matrix.matrix);
-      g.SetClip(screen_path, CombineMode.Intersect);
+      if (clip_region != null)
+      {
+        clip_region.Dispose();
+      }
+      clip_region = g.Clip;
+      using (GraphicsPath screen_path = (GraphicsPath)Path.Clone())
+      {
+        screen_path.Transform(matrix.matrix);
+        g.SetClip(screen_path, CombineMode.Intersect);
+      }
     }
     public void ResetClip(Graphics g)
     {

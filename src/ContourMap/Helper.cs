@@ -203,7 +203,9 @@ namespace ContourMap
             path.CloseFigure();
             // The test uses the path's fill mode, so overlapping or nested rings count as holes
             // under the default alternate fill.
-            return path.IsVisible(test_point.ToPointF());
+            bool visible = path.IsVisible(test_point.ToPointF());
+            path.Dispose();
+            return visible;
         }
 
 

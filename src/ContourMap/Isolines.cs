@@ -1481,6 +1481,8 @@ namespace ContourMap
 				brush.Color = Color.Black;
 				Font font = new Font("Arial", 8);
                 g.DrawString(sampling_data.SamplingDataList[i].Elevation.ToString("F2"), font, brush, (float)p.X + 8, (float)p.Y - 8);
+				font.Dispose();
+				brush.Dispose();
 			}
         }
 
@@ -1896,6 +1898,7 @@ namespace ContourMap
                     path.CloseFigure();
 
                     double elevation = GetElevationOfClosedPath(path, min_elevation_subisoline, max_elevation_subisoline);
+                    path.Dispose();
                     FillingRegion region = new FillingRegion();
                     region.region_type = FillingRegion.RegionType.eOpen;
                     region.subisolineToRegionList.AddRange(tt);
@@ -1941,6 +1944,7 @@ namespace ContourMap
                         SubIsolineToRegion tmp = new SubIsolineToRegion(subisoline);
                         path.CloseFigure();
                         double elevation = GetElevationOfClosedPath(path, subisoline, null);
+                        path.Dispose();
                         FillingRegion region = new FillingRegion();
                         region.region_type = FillingRegion.RegionType.eClosed;
                         region.subisolineToRegionList.Add(tmp);
@@ -2287,11 +2291,13 @@ namespace ContourMap
                 for(int i = 0; i < tempIsoline.GetSubIsolineCount(); ++i)
                 {
                     SubIsoline subIsolineTemp = tempIsoline.GetSubIsoline(i);
-                    Pen pen = new Pen(Color.Black,40);
-                    if (subIsolineTemp.Path.IsOutlineVisible(point.ToPointF(), pen))
+                    using (Pen pen = new Pen(Color.Black,40))
                     {
-                        isoline = subIsolineTemp;
-                        break;
+                        if (subIsolineTemp.Path.IsOutlineVisible(point.ToPointF(), pen))
+                        {
+                            isoline = subIsolineTemp;
+                            break;
+                        }
                     }
                 }
             }
