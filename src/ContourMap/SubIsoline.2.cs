@@ -224,13 +224,15 @@ namespace ContourMap
         /// </summary>
         public void Restore()
         {
-            // The list is cleared only when the source has at least one point. With an empty
-            // source, the current points are left untouched.
+            // The list, and with it the picked vertex, is cleared only when the source has at
+            // least one point. With an empty source, the current points are left untouched.
             for (int i = 0; i < this.SourceIsolinePointList.Count; i++)
             {
                 if (i == 0)
                 {
                     this.Clear();
+                    cur_selected_controlpoint = null;
+                    cur_selected_index = -1;
                 }
                 // Copies are added, so later edits to point positions, such as
                 // MoveToControlPoint, leave the saved originals as they are.
@@ -331,6 +333,8 @@ namespace ContourMap
                     list.Add(source[source.Count - 1]);
                 }
                 this.Clear();
+                cur_selected_controlpoint = null;
+                cur_selected_index = -1;
                 for (int i = 0; i < list.Count; i++)
                 {
                     this.Add(list[i].Clone());
@@ -360,6 +364,8 @@ namespace ContourMap
                     list.Add(source[source.Count - 1]);
                 }
                 this.Clear();
+                cur_selected_controlpoint = null;
+                cur_selected_index = -1;
                 for (int i = 0; i < list.Count; i++)
                 {
                     this.Add(list[i].Clone());

@@ -104,6 +104,7 @@ namespace ContourMap.Tests
             MapTests.Render(map).Dispose();
             Assert.Equal(traced.X, line[picked].point.X);
             Assert.Equal(traced.Y, line[picked].point.Y);
+            Assert.True(line.cur_selected_controlpoint == null || line.Contains(line.cur_selected_controlpoint));
         }
 
         private static bool Near(PointF a, PointF b)
