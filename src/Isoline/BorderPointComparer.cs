@@ -16,18 +16,17 @@ namespace Isoline
         public int Compare(Filling.BorderPoint point1, Filling.BorderPoint point2)
         {
             // Sorts by X, then by Y, ascending when sort_type is positive and descending
-            // otherwise. Differences are truncated to int, so points closer than 1 on a coordinate
-            // compare equal on it.
+            // otherwise.
             if(sort_type > 0)
                 if (point1.point.X == point2.point.X)
-                    return (int)(point1.point.Y - point2.point.Y);
+                    return point1.point.Y.CompareTo(point2.point.Y);
                 else
-                    return (int)(point1.point.X - point2.point.X);
+                    return point1.point.X.CompareTo(point2.point.X);
             else
                 if (point1.point.X == point2.point.X)
-                    return (int)(point2.point.Y - point1.point.Y);
+                    return point2.point.Y.CompareTo(point1.point.Y);
                 else
-                    return (int)(point2.point.X - point1.point.X);
+                    return point2.point.X.CompareTo(point1.point.X);
         }
 
         #endregion

@@ -578,6 +578,7 @@ namespace Isoline
                 Point point = point_list[i];
                 SolidBrush sb = new SolidBrush(Color.Black);
                 g.FillEllipse(sb, (float)point.X - 2, (float)point.Y - 2, 4, 4); 
+                sb.Dispose();
             }
         }
 
@@ -607,6 +608,7 @@ namespace Isoline
                 Point point_tmp2 = point_list[(i + 1) % point_list.Count];
                 Pen pen = new Pen(Color.Black);
                 g.DrawLine(pen, (float)(point_tmp1.X), (float)(point_tmp1.Y), (float)(point_tmp2.X), (float)(point_tmp2.Y));
+                pen.Dispose();
             }   
         }
 
@@ -789,7 +791,7 @@ namespace Isoline
             // Returns the level one below in elevation_array, or the value unchanged when it is
             // the first level or not found (i equals Length). The match is exact float equality,
             // so elevation must come from elevation_array itself.
-            if (i >= 1 && i < elevation_array.Length + 1)
+            if (i >= 1 && i < elevation_array.Length)
             {
                 return elevation_array[i - 1];
             }
@@ -1171,6 +1173,7 @@ namespace Isoline
                             break;
                         }
                     }
+                    path.Dispose();
 
                     // 添加填充区域
                     FillingRegion fillingRegion = new FillingRegion();
@@ -1297,11 +1300,13 @@ namespace Isoline
                     SubIsoline subisoline = isoline.GetSubIsoline(i);
                     // A 40-unit pen width makes the hit zone 20 either side of the path. The break
                     // leaves only the inner loop, so a later isoline can replace the match.
-                    Pen pen = new Pen(Color.Black, 40.0f);     // 选择区域为40个像素
-                    if (subisoline.Path.IsOutlineVisible(point, pen))
+                    using (Pen pen = new Pen(Color.Black, 40.0f))     // 选择区域为40个像素
                     {
-                        target_subisoline = subisoline;
-                        break;
+                        if (subisoline.Path.IsOutlineVisible(point, pen))
+                        {
+                            target_subisoline = subisoline;
+                            break;
+                        }
                     }
                 }
             }
@@ -1399,11 +1404,13 @@ namespace Isoline
                 for (int i = 0; i < isoline.GetSubIsolineCount(); ++i)
                 {
                     SubIsoline subisoline = isoline.GetSubIsoline(i);
-                    Pen pen = new Pen(Color.Black, 40.0f);     // 选择区域为40个像素
-                    if (subisoline.Path.IsOutlineVisible(point, pen))
+                    using (Pen pen = new Pen(Color.Black, 40.0f))     // 选择区域为40个像素
                     {
-                        target_subisoline = subisoline;
-                        break;
+                        if (subisoline.Path.IsOutlineVisible(point, pen))
+                        {
+                            target_subisoline = subisoline;
+                            break;
+                        }
                     }
                 }
             }

@@ -47,55 +47,79 @@ namespace Isoline
         }
 
         /// <summary>
-        /// Each call appends to the single path and then unions or excludes the whole accumulated
-        /// path, so earlier figures are applied again every time.
+        /// Each call appends to the single path, for the outline, and then unions or excludes only
+        /// the new figure.
         /// </summary>
         public void AddRectangle(RectangleF rectangle)
         {
             _path.AddRectangle(rectangle);
-            _region.Union(_path);
+            _region.Union(rectangle);
         }
 
         public void AddEllipse(RectangleF rectangle)
         {
             _path.AddEllipse(rectangle);
-            _region.Union(_path);
+            using (GraphicsPath shape = new GraphicsPath())
+            {
+                shape.AddEllipse(rectangle);
+                _region.Union(shape);
+            }
         }
 
         public void AddPolygon(PointF[] points)
         {
             _path.AddPolygon(points);
-            _region.Union(_path);
+            using (GraphicsPath shape = new GraphicsPath())
+            {
+                shape.AddPolygon(points);
+                _region.Union(shape);
+            }
         }
 
         public void AddLines(PointF[] points)
         {
             _path.AddLines(points);
-            _region.Union(_path);
+            using (GraphicsPath shape = new GraphicsPath())
+            {
+                shape.AddLines(points);
+                _region.Union(shape);
+            }
         }
 
         public void RemoveRectangle(RectangleF rectangle)
         {
             _path.AddRectangle(rectangle);
-            _region.Exclude(_path);
+            _region.Exclude(rectangle);
         }
 
         public void RemoveEllipse(RectangleF rectangle)
         {
             _path.AddEllipse(rectangle);
-            _region.Exclude(_path);
+            using (GraphicsPath shape = new GraphicsPath())
+            {
+                shape.AddEllipse(rectangle);
+                _region.Exclude(shape);
+            }
         }
 
         public void RemovePolygon(PointF[] points)
         {
             _path.AddPolygon(points);
-            _region.Exclude(_path);
+            using (GraphicsPath shape = new GraphicsPath())
+            {
+                shape.AddPolygon(points);
+                _region.Exclude(shape);
+            }
         }
 
         public void RemoveLines(PointF[] points)
         {
             _path.AddLines(points);
-            _region.Exclude(_path);
+            using (GraphicsPath shape = new GraphicsPath())
+            {
+                shape.AddLines(points);
+                _region.Exclude(shape);
+            }
         }
 
         public GraphicsPath WidenOutline()
@@ -107,7 +131,10 @@ namespace Isoline
                 outpath.AddPath(_path, false);
                 // Widening by 2 turns the outline into a thin band, so drawing its edge gives a
                 // doubled contour around the shape.
-                outpath.Widen(new Pen(Color.White, 2));
+                using (Pen pen = new Pen(Color.White, 2))
+                {
+                    outpath.Widen(pen);
+                }
             }
             return outpath;
         }
@@ -119,7 +146,8 @@ namespace Isoline
             if (IsEmptyOutline()) return;
 
             if (IsFillRegion)
-                graphics.FillRegion(new SolidBrush(Color.FromArgb(128, 0, 0, 255)), Region);
+                using (SolidBrush fill = new SolidBrush(Color.FromArgb(128, 0, 0, 255)))
+                    graphics.FillRegion(fill, Region);
 
             Pen pen = new Pen(Color.Red, 1);
             pen.DashStyle = DashStyle.Dash;
@@ -132,11 +160,19 @@ namespace Isoline
             Bitmap bitmap = new Bitmap(1408, 750);
             Graphics g = Graphics.FromImage(bitmap);
             g.Clear(Color.Magenta);
-            g.DrawPath(new Pen(Color.Black), WidenOutline());
-            g.DrawPath(pen, WidenOutline());
-            g.FillRegion(new SolidBrush(Color.Magenta), Region);
+            using (Pen black = new Pen(Color.Black))
+            using (GraphicsPath outline = WidenOutline())
+            using (SolidBrush magenta = new SolidBrush(Color.Magenta))
+            {
+                g.DrawPath(black, outline);
+                g.DrawPath(pen, outline);
+                g.FillRegion(magenta, Region);
+            }
             bitmap.MakeTransparent(Color.Magenta);
             graphics.DrawImageUnscaled(bitmap, 0, 0);
+            g.Dispose();
+            bitmap.Dispose();
+            pen.Dispose();
 
         }
 

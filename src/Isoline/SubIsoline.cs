@@ -380,12 +380,15 @@ namespace Isoline
                 this.IsSmoothing = true;
 
                 // Removing the selected point clears the selection. Removing an earlier point
-                // leaves cur_selected_index pointing at the next point, while
-                // cur_selected_controlpoint still refers to the old object.
+                // moves cur_selected_index back by one, so it still names the selected object.
                 if (select == this.cur_selected_index)
                 {
                     this.cur_selected_controlpoint = null;
                     this.cur_selected_index = -1;
+                }
+                else if (select < this.cur_selected_index)
+                {
+                    this.cur_selected_index--;
                 }
 
                 invalidate = true;
@@ -720,12 +723,18 @@ namespace Isoline
                         Rectangle xorRect = new Rectangle((int)point1.X - 4, (int)point1.Y - 4, 8, 8);
                         // This is the ordinary, non-XOR version of the squares drawn by
                         // DrawReversibleSubisoline, used for a full repaint.
-                        graphics.FillRectangle(new SolidBrush(Color.Yellow), xorRect);
+                        using (SolidBrush brush = new SolidBrush(Color.Yellow))
+                        {
+                            graphics.FillRectangle(brush, xorRect);
+                        }
                     }
                     else
                     {
                         Rectangle xorRectNot = new Rectangle((int)point1.X - 4, (int)point1.Y - 4, 8, 8);
-                        graphics.FillRectangle(new SolidBrush(Color.Green), xorRectNot);
+                        using (SolidBrush brush = new SolidBrush(Color.Green))
+                        {
+                            graphics.FillRectangle(brush, xorRectNot);
+                        }
                     }
                 }
             }
@@ -837,6 +846,9 @@ namespace Isoline
                 }
 
                 this.Clear();
+                // The points are replaced by those of the source list, so the selection is dropped.
+                this.cur_selected_controlpoint = null;
+                this.cur_selected_index = -1;
                 for (int i = 0; i < new_isolinepoint_list.Count; ++i)
                 {
                     this.Add(new_isolinepoint_list[i]);
@@ -864,6 +876,9 @@ namespace Isoline
                 }
 
                 this.Clear();
+                // The points are replaced by those of the source list, so the selection is dropped.
+                this.cur_selected_controlpoint = null;
+                this.cur_selected_index = -1;
                 for (int i = 0; i < new_isolinepoint_list.Count; ++i)
                 {
                     this.Add(new_isolinepoint_list[i]);

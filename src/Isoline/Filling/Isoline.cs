@@ -84,14 +84,14 @@ namespace Isoline.Filling
         }
 
         /// <summary>
-        /// The truncation to int means XMinValue differences smaller than 1 compare as equal.
-        /// Regions whose first entry has no sub-isoline compare equal to everything.
+        /// Sorts by XMinValue. Regions whose first entry has no sub-isoline compare equal to
+        /// everything.
         /// </summary>
         public static int XMinValueComparer(FillingRegion region1, FillingRegion region2)
         {
             if (region1.subisolineToRegionList[0].subisoline != null && region2.subisolineToRegionList[0].subisoline != null)
             {
-                return (int)(region1.subisolineToRegionList[0].subisoline.XMinValue - region2.subisolineToRegionList[0].subisoline.XMinValue);
+                return region1.subisolineToRegionList[0].subisoline.XMinValue.CompareTo(region2.subisolineToRegionList[0].subisoline.XMinValue);
             }
             return 0;
         }
@@ -181,7 +181,11 @@ namespace Isoline.Filling
             }
 
 
-            // A new Region is built on every update and the previous one is not disposed here.
+            // A new Region is built on every update; the previous one is disposed.
+            if (region != null)
+            {
+                region.Dispose();
+            }
             region = new System.Drawing.Region(path);
         }
 

@@ -123,19 +123,20 @@ namespace Isoline.Gridding
 
             // The longer axis gets 100 lines and the shorter axis reuses that spacing, keeping
             // grid cells near square. Example: x 0..99, y 0..49 gives xInterval 1, yLineCount 50,
-            // and yInterval 49/49 = 1.
+            // and yInterval 49/49 = 1. The shorter axis keeps at least 2 lines, so its interval is
+            // never a division by zero.
             if (((xMax - xMin) > (yMax - yMin)))
             {
                 xLineCount = c_default_linecount;
                 xInterval = GetInterval(xMin, xMax, c_default_linecount);
-                yLineCount = (int)((yMax - yMin) / xInterval) + 1;
+                yLineCount = Math.Max(2, (int)((yMax - yMin) / xInterval) + 1);
                 yInterval = GetInterval(yMin, yMax, yLineCount);
             }
             else
             {
                 yLineCount = c_default_linecount;
                 yInterval = GetInterval(yMin, yMax, c_default_linecount);
-                xLineCount = (int)((xMax - xMin) / yInterval) + 1;
+                xLineCount = Math.Max(2, (int)((xMax - xMin) / yInterval) + 1);
                 xInterval = GetInterval(xMin, xMax, xLineCount);
             }
 

@@ -189,7 +189,7 @@ namespace Isoline.Gridding
         }
 
         /// <summary>
-        /// Only the linear model is evaluated; any other variogram choice yields 0.
+        /// Evaluates the chosen variogram model, linear or sphere.
         /// </summary>
         public float Calculate(Point p1, Point p2)
         {
@@ -198,6 +198,8 @@ namespace Isoline.Gridding
             {
                 case VariogramModels.VARIOGRAM.eLinear:
                     return variogram_models.Linear(distance);
+                case VariogramModels.VARIOGRAM.eSphere:
+                    return variogram_models.Sphere(distance);
             }
             return 0;
         }

@@ -251,15 +251,10 @@ namespace Isoline.Gridding
 
                             PointElement pt_value = new PointElement(sampling_pt, dis);
 
-                            // When sorting by distance, each quadrant keeps the first 16 samples
-                            // found that fall in its square, not the nearest 16 overall. Samples
-                            // past the cap are skipped and stay unmarked, so a later quadrant can
-                            // still take them.
-                            if (!isSelectMinDis || temp_value_list.Count < c_average_point_count)
-                            {
-                                sampling_pt.Other = 1;
-                                temp_value_list.Add(pt_value);
-                            }
+                            // Every sample in the square is kept; when sorting by distance, the
+                            // nearest 16 of them are picked below.
+                            sampling_pt.Other = 1;
+                            temp_value_list.Add(pt_value);
                         }
                     }
 

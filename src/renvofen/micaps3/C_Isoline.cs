@@ -231,7 +231,7 @@ namespace renvofen.micaps3
                     {
                         for (ii = 0; ii < items.Count; ii++)
                         {
-                            if (((ContourLine)items[0]).sviewlabel != property.是否分段显示标注)
+                            if (((ContourLine)items[ii]).sviewlabel != property.是否分段显示标注)
                             {
                                 ((ContourLine)items[ii]).sviewlabel = property.是否分段显示标注;
                             }
@@ -1399,6 +1399,7 @@ namespace renvofen.micaps3
                 {
                     t = t2;
                     id = i;
+                    minFilename = fileList[i];
                 }
             }
             realInterval = t;

@@ -12,7 +12,7 @@ using System.IO;
         string[] colorSchemeNames;
 
         static int currentColor;
-        static int colorOrder;
+        int colorOrder;
 
         int colorNum = 6;
         bool displayLine;
@@ -114,9 +114,9 @@ using System.IO;
 
             GlobalRes.DeployModual.TryGetValue("RENVOFEN_MICAPS_DIAMOND14", out micaps);
             // The out parameter is overwritten by TryGetValue, so a missing key gives null, not
-            // "error". This check only catches a stored value equal to "error". An early return
-            // leaves font, colours and the other fields at their defaults.
-            if (micaps == "error")
+            // "error"; both stop here. An early return leaves font, colours and the other fields
+            // at their defaults.
+            if (micaps == null || micaps == "error")
             {
                 return;
             }
@@ -242,9 +242,8 @@ using System.IO;
             {
                 resetColorSelect();
             }
-            // colorOrder is static and shared by all instances, so releaseColor frees the slot
-            // handed out by the most recent getColor call on any instance, not necessarily this
-            // one.
+            // colorOrder belongs to this instance, so releaseColor frees the slot this instance
+            // was handed.
             colorOrder = 0;
             for (int j = 0; j < colorNum; j++)
             {
