@@ -7,6 +7,9 @@ using System.Runtime.Serialization.Formatters.Binary;
 using Utilities.Transform;
 using Xunit;
 
+// libgdiplus draws safely from one thread at a time, so the test classes do not run in parallel.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ContourMap.Tests
 {
     public class MapTests
