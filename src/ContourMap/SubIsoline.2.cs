@@ -806,8 +806,10 @@ namespace ContourMap
                 PointF[] screen_polyline = Utilities.Geometry.Point.ToPointFArray(s_polyline);
                 //---------
 
-                old_clip_region = graphics.Clip.Clone();
-                new_clip_region = graphics.Clip.Clone();
+                if (old_clip_region != null) { old_clip_region.Dispose(); }
+                if (new_clip_region != null) { new_clip_region.Dispose(); }
+                old_clip_region = graphics.Clip;
+                new_clip_region = graphics.Clip;
 
 
                 //draw link notes
@@ -836,16 +838,25 @@ namespace ContourMap
                             graphics.Transform = og;//按线的斜率旋转坐标系
                             //绘制Label
 
-                            graphics.DrawString(text, isoline.isolines.link_notes.LinkNoteFont, new SolidBrush(isoline.isolines.link_notes.LinkNoteFontColor), rect.X, rect.Y);
+                            using (SolidBrush brush = new SolidBrush(isoline.isolines.link_notes.LinkNoteFontColor))
+                            {
+                                graphics.DrawString(text, isoline.isolines.link_notes.LinkNoteFont, brush, rect.X, rect.Y);
+                            }
                             if (isoline.isolines.IsEditLinkNote)
                             {
                                 if (note == isoline.isolines.cur_selected_link_note)
                                 {
-                                    graphics.DrawRectangle(new Pen(Color.Red), rect.X, rect.Y, rect.Width, rect.Height);
+                                    using (Pen pen = new Pen(Color.Red))
+                                    {
+                                        graphics.DrawRectangle(pen, rect.X, rect.Y, rect.Width, rect.Height);
+                                    }
                                 }
                                 else
                                 {
-                                    graphics.DrawRectangle(new Pen(Color.Blue), rect.X, rect.Y, rect.Width, rect.Height);
+                                    using (Pen pen = new Pen(Color.Blue))
+                                    {
+                                        graphics.DrawRectangle(pen, rect.X, rect.Y, rect.Width, rect.Height);
+                                    }
                                 }
                             }
                             graphics.ResetTransform();//还原到未变换的坐标系统
@@ -857,6 +868,7 @@ namespace ContourMap
                             rect.Inflate(2, 2);
                             Region region = new Region(rect);
                             region.Transform(og);
+                            og.Dispose();
                             new_clip_region.Exclude(region);
                             this.LinkNoteList[i].region = region;
 
@@ -898,12 +910,18 @@ namespace ContourMap
                         if (i == this.cur_selected_index)
                         {
                             System.Drawing.Rectangle rect = new System.Drawing.Rectangle((int)p1.X - 4, (int)p1.Y - 4, 8, 8);
-                            graphics.FillRectangle(new SolidBrush(Color.Yellow), rect);
+                            using (SolidBrush brush = new SolidBrush(Color.Yellow))
+                            {
+                                graphics.FillRectangle(brush, rect);
+                            }
                         }
                         else
                         {
                             System.Drawing.Rectangle rect = new System.Drawing.Rectangle((int)p1.X - 4, (int)p1.Y - 4, 8, 8);
-                            graphics.FillRectangle(new SolidBrush(Color.Green), rect);
+                            using (SolidBrush brush = new SolidBrush(Color.Green))
+                            {
+                                graphics.FillRectangle(brush, rect);
+                            }
                         }
                     }
 
