@@ -887,8 +887,8 @@ namespace ContourMap
             double previous_precision = float.MinValue;
             List<GridPoint> arrays = new List<GridPoint>();
 
-            // These fixed grid indices are used below to override the convergence measure for
-            // fault virtual points that touch them.
+            // These fixed grid indices are checked below for fault virtual points that touch them;
+            // their change counts toward the convergence measure like any other.
             arrays.Add(this.grid_geometrization.GetGridPoint(26, 36));
             arrays.Add(this.grid_geometrization.GetGridPoint(27, 37));
             arrays.Add(this.grid_geometrization.GetGridPoint(27, 38));
