@@ -2315,6 +2315,7 @@ namespace ContourMap
                 {
                     isoline.RemoveAt(isoline.cur_selected_index);
                     isoline.cur_selected_index = -1;
+                    isoline.cur_selected_controlpoint = null;
                     isoline.invalidate = true;
                 }
             }

@@ -61,6 +61,8 @@ namespace ContourMap.Tests
             MapTests.Render(map).Dispose();
             // The line's path, which the hit test uses, has dropped the vertex.
             Assert.DoesNotContain(line.Path.PathPoints, v => Near(v, old_vertex) || Near(v, q.ToPointF()));
+            // The deleted vertex is no longer there to drag.
+            Assert.False(map.OnMouseMove(p, p));
         }
 
         private static double Polyline(SubIsoline line)
