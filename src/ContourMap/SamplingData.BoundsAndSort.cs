@@ -22,11 +22,11 @@ namespace ContourMap
                 // sentinel.
                 if (x_min == int.MaxValue)
                 {
-                    for (int i = 0; i < samplingdata_list.Count; i++)
+                    for (int i = 0; i < SamplingDataList.Count; i++)
                     {
-                        if (x_min > samplingdata_list[i].X)
+                        if (x_min > SamplingDataList[i].X)
                         {
-                            x_min = samplingdata_list[i].X;
+                            x_min = SamplingDataList[i].X;
                         }
                     }
                 }
@@ -40,11 +40,11 @@ namespace ContourMap
             {
                 if (x_max == int.MinValue)
                 {
-                    for (int i = 0; i < samplingdata_list.Count; i++)
+                    for (int i = 0; i < SamplingDataList.Count; i++)
                     {
-                        if (x_max < samplingdata_list[i].X)
+                        if (x_max < SamplingDataList[i].X)
                         {
-                            x_max = samplingdata_list[i].X;
+                            x_max = SamplingDataList[i].X;
                         }
                     }
                 }
@@ -58,11 +58,11 @@ namespace ContourMap
             {
                 if (y_min == int.MaxValue)
                 {
-                    for (int i = 0; i < samplingdata_list.Count; i++)
+                    for (int i = 0; i < SamplingDataList.Count; i++)
                     {
-                        if (y_min > samplingdata_list[i].Y)
+                        if (y_min > SamplingDataList[i].Y)
                         {
-                            y_min = samplingdata_list[i].Y;
+                            y_min = SamplingDataList[i].Y;
                         }
                     }
                 }
@@ -76,11 +76,11 @@ namespace ContourMap
             {
                 if (y_max == int.MinValue)
                 {
-                    for (int i = 0; i < samplingdata_list.Count; i++)
+                    for (int i = 0; i < SamplingDataList.Count; i++)
                     {
-                        if (y_max < samplingdata_list[i].Y)
+                        if (y_max < SamplingDataList[i].Y)
                         {
-                            y_max = samplingdata_list[i].Y;
+                            y_max = SamplingDataList[i].Y;
                         }
                     }
                 }
@@ -96,19 +96,19 @@ namespace ContourMap
         public void Sort()
         {
             SamplingPoint pt;
-            if (samplingdata_list.Count < 2)
+            if (SamplingDataList.Count < 2)
             {
                 return;
             }
             // First sorts everything by Y, then re-sorts each equal-Y run in place.
-            samplingdata_list.Sort(new Comparison<SamplingPoint>(SamplingPoint.YComparer));
+            SamplingDataList.Sort(new Comparison<SamplingPoint>(SamplingPoint.YComparer));
 
-            pt = samplingdata_list[0];
+            pt = SamplingDataList[0];
             LinkedList<SamplingPoint> tmp = new LinkedList<SamplingPoint>();
             int i = 1;
-            for (; i < samplingdata_list.Count; i++)
+            for (; i < SamplingDataList.Count; i++)
             {
-                SamplingPoint e = samplingdata_list[i];
+                SamplingPoint e = SamplingDataList[i];
                 if (pt.Y != e.Y)
                 {
                     if (tmp.Count > 0)
@@ -124,7 +124,7 @@ namespace ContourMap
                                 sorter.Sort(new Comparison<SamplingPoint>(SamplingPoint.XComparer));
                                 // The run ends just before i, so it starts at i - tmp.Count. For a
                                 // run of 3 ending before i = 7, the copy starts at index 4.
-                                sorter.CopyTo(samplingdata_list, i - tmp.Count);
+                                sorter.CopyTo(SamplingDataList, i - tmp.Count);
                             }
                         }
 
@@ -155,7 +155,7 @@ namespace ContourMap
                     if (!sorter.Sorted)
                     {
                         sorter.Sort(new Comparison<SamplingPoint>(SamplingPoint.XComparer));
-                        sorter.CopyTo(samplingdata_list, i - tmp.Count);
+                        sorter.CopyTo(SamplingDataList, i - tmp.Count);
                     }
                 }
             }
@@ -170,8 +170,6 @@ namespace ContourMap
         double y_min = int.MaxValue;
 
         double y_max = int.MinValue;
-
-        protected List<SamplingPoint> samplingdata_list { get { return SamplingDataList; } }
 
         #endregion
     }
