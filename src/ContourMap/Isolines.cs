@@ -453,9 +453,8 @@ namespace ContourMap
             {
                 if (smoothing.SmoothingWay == Smoothing.eSmoothingWay.eMeanValue)
                 {
-                    foreach (System.Object tempobj in IsolineHashtable)
+                    foreach (DictionaryEntry item in IsolineHashtable)
                     {
-                        System.Collections.DictionaryEntry item = (System.Collections.DictionaryEntry)tempobj;
                         Isoline isoline = (Isoline)item.Value;
                         for (int i = 0; i < isoline.GetSubIsolineCount(); i++)
                         {
@@ -466,9 +465,8 @@ namespace ContourMap
                 }
                 else if (smoothing.SmoothingWay == Smoothing.eSmoothingWay.eBspline)
                 {
-                    foreach (System.Object tempobj in IsolineHashtable)
+                    foreach (DictionaryEntry item in IsolineHashtable)
                     {
-                        System.Collections.DictionaryEntry item = (System.Collections.DictionaryEntry)tempobj;
                         Isoline isoline = (Isoline)item.Value;
                         for (int i = 0; i < isoline.GetSubIsolineCount(); i++)
                         {
@@ -479,9 +477,8 @@ namespace ContourMap
                 }
                 else
                 {
-                    foreach (System.Object tempobj in IsolineHashtable)
+                    foreach (DictionaryEntry item in IsolineHashtable)
                     {
-                        System.Collections.DictionaryEntry item = (System.Collections.DictionaryEntry)tempobj;
                         Isoline isoline = (Isoline)item.Value;
                         for (int i = 0; i < isoline.GetSubIsolineCount(); i++)
                         {
@@ -1529,10 +1526,8 @@ namespace ContourMap
             //绘制等值线
             if (IsDrawLine)
             {
-                foreach (System.Object tempObj in IsolineHashtable)
+                foreach (DictionaryEntry item in IsolineHashtable)
                 {
-                    System.Collections.DictionaryEntry item = (System.Collections.DictionaryEntry)tempObj;
-                    float e = Convert.ToSingle(item.Key);
                     Isoline isoline = (Isoline)item.Value;
                     for (int i = 0; i < isoline.GetSubIsolineCount(); ++i)
                     {
@@ -1924,9 +1919,8 @@ namespace ContourMap
         {
             closed_filling_regions.Clear();
 
-            foreach (System.Object tempObj in IsolineHashtable)
+            foreach (DictionaryEntry item in IsolineHashtable)
             {
-                System.Collections.DictionaryEntry item = (System.Collections.DictionaryEntry)tempObj;
                 Isoline isoline = (Isoline)item.Value;
                 for(int i = 0; i < isoline.GetSubIsolineCount(); ++i)
                 {
@@ -2164,10 +2158,8 @@ namespace ContourMap
         public bool AddIsolineNote(Point p1, Point p2)
         {
             bool isAdded = false;
-            foreach (System.Object tempobj in IsolineHashtable)
+            foreach (DictionaryEntry item in IsolineHashtable)
             {
-                System.Collections.DictionaryEntry item = (System.Collections.DictionaryEntry)tempobj;
-                float e = Convert.ToSingle(item.Key);
                 Isoline isoline = (Isoline)item.Value;
                 for(int i = 0; i < isoline.GetSubIsolineCount(); ++i)
                 {
@@ -2185,10 +2177,8 @@ namespace ContourMap
         private bool SelectLinkNote(Utilities.Geometry.Point point)
         {
             LinkNote lnk = null;
-            foreach (System.Object tempobj in IsolineHashtable)
+            foreach (DictionaryEntry item in IsolineHashtable)
             {
-                System.Collections.DictionaryEntry item = (System.Collections.DictionaryEntry)tempobj;
-                float e = Convert.ToSingle(item.Key);
                 Isoline isoline = (Isoline)item.Value;
                 for(int i = 0; i < isoline.GetSubIsolineCount(); ++i)
                 {
@@ -2210,7 +2200,6 @@ namespace ContourMap
             }
             else if (lnk != cur_selected_link_note)
             {
-                cur_selected_link_note = null;
                 cur_selected_link_note = lnk;
                 return true;
             }
@@ -2219,10 +2208,8 @@ namespace ContourMap
 
         private bool AddLinkNote(Utilities.Geometry.Point point)
         {
-            foreach (System.Object tempobj in IsolineHashtable)
+            foreach (DictionaryEntry item in IsolineHashtable)
             {
-                System.Collections.DictionaryEntry item = (System.Collections.DictionaryEntry)tempobj;
-                float e = Convert.ToSingle(item.Key);
                 Isoline isoline = (Isoline)item.Value;
                 for(int i = 0; i < isoline.GetSubIsolineCount(); ++i)
                 {
@@ -2238,9 +2225,8 @@ namespace ContourMap
 
         private void AutoGetLinkNotes()
         {
-            foreach (System.Object tempobj in IsolineHashtable)
+            foreach (DictionaryEntry item in IsolineHashtable)
             {
-                System.Collections.DictionaryEntry item = (System.Collections.DictionaryEntry)tempobj;
                 Isoline isoline = (Isoline)item.Value;
                 for(int i = 0; i < isoline.GetSubIsolineCount(); ++i)
                 {
@@ -2282,10 +2268,8 @@ namespace ContourMap
         private bool PointInSubisoline(Utilities.Geometry.Point point)
         {
             SubIsoline isoline = null;
-            foreach (System.Object tempobj in IsolineHashtable)
+            foreach (DictionaryEntry item in IsolineHashtable)
             {
-                System.Collections.DictionaryEntry item = (System.Collections.DictionaryEntry)tempobj;
-                float e = Convert.ToSingle(item.Key);
                 Isoline tempIsoline = (Isoline)item.Value;
 
                 for(int i = 0; i < tempIsoline.GetSubIsolineCount(); ++i)
@@ -2326,7 +2310,6 @@ namespace ContourMap
         {
             foreach (DictionaryEntry item in IsolineHashtable)
             {
-                float e = Convert.ToSingle(item.Key);
                 Isoline isoline = (Isoline)item.Value;
                 isoline.ReduceControlPoint(factor);
             }
