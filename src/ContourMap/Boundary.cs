@@ -91,10 +91,9 @@ namespace ContourMap
       {
         string pattern = " ,\t";
         char[] cc = pattern.ToCharArray();
-        string[] arrS = null;
         // The limit of 2 leaves any third value in the second field, which then fails conversion
         // when the row is filled.
-        arrS = temp.Split(cc, 2);
+        string[] arrS = temp.Split(cc, 2);
         if (arrS.Length == 2)
         {
           DataRow row = dt.NewRow();

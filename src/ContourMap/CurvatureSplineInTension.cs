@@ -370,8 +370,8 @@ namespace ContourMap
                     // A fault with fewer than two points is ignored.
                     if (faultline.Count >= 2)
                     {
-                        this.ParseGridPointsNearbyFaultEndPoint((Point)faultline[1], (Point)faultline[0]);
-                        this.ParseGridPointsNearbyFaultEndPoint((Point)faultline[faultline.Count - 2], (Point)faultline[faultline.Count - 1]);
+                        this.ParseGridPointsNearbyFaultEndPoint(faultline[1], faultline[0]);
+                        this.ParseGridPointsNearbyFaultEndPoint(faultline[faultline.Count - 2], faultline[faultline.Count - 1]);
                     }
                 }
             }
@@ -996,7 +996,7 @@ namespace ContourMap
                         }
                         // Divides by the number of equations, including non-iterated creators. A
                         // point with no equations would divide by zero.
-                        elevation /= (double)virtual_point.IterativeEquationList.Count;
+                        elevation /= virtual_point.IterativeEquationList.Count;
 
                         for (int j = 0; j < virtual_point.GridPointList.Count; j++)
                         {

@@ -107,11 +107,6 @@ namespace ContourMap {
 
         public Edge() : this(0, 0)
         {
-            //--断层
-            _type = TYPE.invalid;
-            // These lines repeat what the chained constructor has already set.
-            triangle = new int[2]{-1, -1};
-            searched = false;
         }
 
         public Edge(int point1, int point2)

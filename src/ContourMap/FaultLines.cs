@@ -121,12 +121,7 @@ namespace ContourMap
 
 							var intersection_point = Lines.PointOfIntersect(p1, p2, other_p1, other_p2);
 							
-							var result = Lines.GetValueFromLine(intersection_point, p1, p2);
-							
-							result = Lines.GetValueFromLine(intersection_point, other_p1, other_p2);
-							
-							var p = new FaultLineAndFaultLine((double)intersection_point.X,
-																  (double)intersection_point.Y);
+							var p = new FaultLineAndFaultLine(intersection_point.X, intersection_point.Y);
 							p.faultline = faultline;
 							p.start = j;
 							p.end = j + 1;
@@ -289,7 +284,7 @@ namespace ContourMap
 					point_index_list.Add(index);
 				}
 			}
-			return (fault_index_list == null) ? false : true;
+			return fault_index_list != null;
 		}
 		
 		/// <summary>
@@ -400,9 +395,7 @@ namespace ContourMap
 			{
 				string splitchar = " ,\t";
 				char[] separator = splitchar.ToCharArray();
-				string[] strs = null;
-
-				strs = tmp.Split(separator, 3);
+				string[] strs = tmp.Split(separator, 3);
 
 				int line_id = int.Parse(strs[2]);
 				DataRow row = table.NewRow();

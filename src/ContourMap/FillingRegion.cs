@@ -329,18 +329,15 @@ namespace ContourMap
                     SubIsoline subIsoline = fillRegion.subisolineToRegionList[j].subisoline;
                     if (subIsoline != null && subIsoline.invalidate)
                     {
-                        if (subIsoline.invalidate)
-                        {
-                            subIsoline.invalidate = false;
-                            subIsoline.path = null;
-                            subIsoline.length = double.MinValue;
-                        }
+                        subIsoline.invalidate = false;
+                        subIsoline.path = null;
+                        subIsoline.length = double.MinValue;
                     }
                 }
             }
         }
 
-        #region IDirect接口
+        #region IDisposable接口
 
         [NonSerialized]
         private Boolean disposed = false;

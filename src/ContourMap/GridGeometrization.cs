@@ -53,7 +53,7 @@ namespace ContourMap
                 {
                     foreach (GridPoint gridpoint in GridDataList)
                     {
-                        ((ResourceDispose)gridpoint).Dispose();
+                        gridpoint.Dispose();
                     }
                     GridDataList.Clear();
                     GridDataList = null;
@@ -91,7 +91,7 @@ namespace ContourMap
                 {
                     foreach (VirtualPoint vp in virtual_point_list)
                     {
-                        ((ResourceDispose)vp).Dispose();
+                        vp.Dispose();
                     }
                     virtual_point_list.Clear();
                     virtual_point_list = null;
@@ -100,7 +100,7 @@ namespace ContourMap
                 {
                     foreach (VirtualPoint vp in border_virtual_point_list)
                     {
-                        ((ResourceDispose)vp).Dispose();
+                        vp.Dispose();
                     }
                     border_virtual_point_list.Clear();
                     border_virtual_point_list = null;
@@ -1162,9 +1162,8 @@ namespace ContourMap
                 string s = " ,";
                 char[] c = s.ToCharArray();
 
-                string[] str_array = null;
                 // Space or comma separates the fields, and at most four fields are taken.
-                str_array = str.Split(c, 4);
+                string[] str_array = str.Split(c, 4);
                 double s_item;
                 double e_item;
                 int line_or_column;
@@ -1220,8 +1219,7 @@ namespace ContourMap
                 string s = " ,";
                 char[] c = s.ToCharArray();
 
-                string[] str_array = null;
-                str_array = str.Split(c, 3);
+                string[] str_array = str.Split(c, 3);
                 double x, y;
                 double z;
                 s = str_array[0];

@@ -30,7 +30,7 @@ namespace ContourMap
 				{
 					foreach (var p in _virtualpointlist)
 					{
-						((VirtualPoint)p).Dispose();
+						p.Dispose();
 					}
 					_virtualpointlist.Clear();
 					_virtualpointlist = null;
@@ -39,7 +39,7 @@ namespace ContourMap
 				{
 					foreach (var p in _virtualpointlist_of_gridpoint)
 					{
-						((VirtualPoint)p).Dispose();
+						p.Dispose();
 					}
 					_virtualpointlist_of_gridpoint.Clear();
 					_virtualpointlist_of_gridpoint = null;

@@ -166,9 +166,6 @@ namespace ContourMap
                 this.edge = null;
                 this.grid_point = null;
                 this.faultline = null;
-
-                this.edge = null;
-                this.edge = null;
             }
             disposed = true;
         }

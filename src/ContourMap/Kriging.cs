@@ -87,7 +87,7 @@ namespace ContourMap
       for (int i = 0; i < search_strategy.GetReferencePointCount(); i++)
       {
         Point p = search_strategy.GetReferencePointByIndex(i);
-        double v = (double)x[i, 0];
+        double v = x[i, 0];
         r = r + p.Elevation * v;
       }
       return r;
@@ -152,8 +152,7 @@ namespace ContourMap
     private double Calculate(Point p1, Point p2)
     {
       double d = Lines.TwoPointDistance(p1, p2);
-      VariogramModels.VARIOGRAM diff0= variogram_models.variogram;
-      if (diff0== VariogramModels.VARIOGRAM.eLinear)
+      if (variogram_models.variogram == VariogramModels.VARIOGRAM.eLinear)
       {
         return variogram_models.Linear(d);
       }

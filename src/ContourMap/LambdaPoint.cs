@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ContourMap;
 using Utilities.Geometry;
 using Utilities.Dispose;
 

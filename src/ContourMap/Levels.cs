@@ -346,7 +346,7 @@ namespace ContourMap
 		/// </summary>
 		public bool Equals(Levels levels)
 		{
-			return((levels.MinValue != MinValue || levels.MaxValue != MaxValue || levels.IntervalValue != IntervalValue || !levels.GradientColor.Equals(GradientColor)) ? false : true);
+			return !(levels.MinValue != MinValue || levels.MaxValue != MaxValue || levels.IntervalValue != IntervalValue || !levels.GradientColor.Equals(GradientColor));
 		}
 
 		public void UpdateColors()
@@ -355,7 +355,7 @@ namespace ContourMap
 			{
 				// The fraction runs from 0 up to (Count-1)/Count, so the last level never reaches
 				// the gradient's 1.0 colour.
-				float f = (float)i / (float)Count;
+				float f = (float)i / Count;
 
 				// Only solid brushes are recoloured; any other brush type keeps its own colour.
 				if(this[i].Brush != null)
@@ -509,7 +509,7 @@ namespace ContourMap
 
 		public List<BorderLine2> PointInBorderLine(Point pt)
 		{
-			List<BorderLine2> border_line = new System.Collections.Generic.List<BorderLine2>();
+			List<BorderLine2> border_line = new List<BorderLine2>();
 
 			for(int i = 0; i < Count; i++)
 			{

@@ -152,8 +152,7 @@ namespace ContourMap
 			// Offscreen layer of fixed size, drawn at the origin. Magenta acts as the transparent
 			// key, so the region interior is painted magenta to cut it out.
 			Bitmap bitmap = new Bitmap(1408, 750);
-			Graphics bg;
-            bg = Graphics.FromImage(bitmap);
+			Graphics bg = Graphics.FromImage(bitmap);
 			bg.Clear(Color.Magenta);
 			
 			using (Pen black = new Pen(Color.Black))

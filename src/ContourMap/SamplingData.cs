@@ -280,8 +280,7 @@ namespace ContourMap
         }
         string pattern = " ,";
         char[] cc = pattern.ToCharArray();
-        string[] values = null;
-        values = s.Split(cc, 3);
+        string[] values = s.Split(cc, 3);
         double x;
         double y;
         double idensity;

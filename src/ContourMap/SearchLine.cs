@@ -35,16 +35,14 @@ namespace ContourMap
 				{
 					foreach (var point in searching_point_list)
 					{
-						((SearchPoint)point).Dispose();
+						point.Dispose();
 					}
 					searching_point_list.Clear();
 					searching_point_list = null;
 				}
-				SearchPoint point1;
 				foreach (var point in this)
 				{
-					point1 = (SearchPoint)point;
-					point1.Dispose();
+					point.Dispose();
 				}
 				Clear();
 			}

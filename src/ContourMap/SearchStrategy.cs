@@ -119,8 +119,8 @@ namespace ContourMap
         {
             // The square has side search_radius and sits on one side of grid_point per quadrant.
             RectangleF rectangle = new RectangleF();
-            float width = rectangle.Width = (float)this.search_radius;
-            float height = rectangle.Height = (float)this.search_radius;
+            rectangle.Width = (float)this.search_radius;
+            rectangle.Height = (float)this.search_radius;
             if (next == 0)
             {
                 rectangle.X = (float)this.grid_point.X - rectangle.Width;
@@ -206,8 +206,7 @@ namespace ContourMap
                         // the same sample twice.
                         if (pt.Other == 0.0 && next_region.Contains(new PointF((float)pt.X, (float)pt.Y)))
                         {
-                            double dis = 0.0;
-                            dis = Utilities.Geometry.Lines.TwoPointDistance(pt, grid_point);
+                            double dis = Utilities.Geometry.Lines.TwoPointDistance(pt, grid_point);
                             // PointElement copies the coordinates, so the flag is set on the
                             // shared sample, not on the copy.
                             PointElement pte = new PointElement(pt, dis);

@@ -983,17 +983,15 @@ namespace ContourMap
             }
             if( disposing == true )
             {
-                // The point objects in both the list and the source copy are disposed. Because
-                // Restore can make both lists hold the same objects, a point may be disposed
-                // twice.
+                // The point objects in both the list and the source copy are disposed. Restore
+                // and ReduceControlPoint put copies in the list, so each object is disposed once.
                 this.isoline = null;
                 this.cur_selected_controlpoint = null;
                 if( this.source_isolinepoint_list != null )
                 {
                     foreach( IsolinePoint pt in this.source_isolinepoint_list )
                     {
-                        IsolinePoint value = pt;
-                        value.Dispose();
+                        pt.Dispose();
                     }
                     this.source_isolinepoint_list.Clear();
                     this.source_isolinepoint_list = null;
@@ -1001,8 +999,7 @@ namespace ContourMap
                
                 foreach (IsolinePoint pt in this)
                 {
-                    IsolinePoint value = pt;
-                    value.Dispose();
+                    pt.Dispose();
                 }
                 this.Clear();
 
