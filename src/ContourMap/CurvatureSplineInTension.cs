@@ -472,7 +472,7 @@ namespace ContourMap
                     List<GridPoint> bordered_grid_point_list = new List<GridPoint>();
 
                     //  检测紧密邻居，如果出现4―13位置为空，应构建边界点
-                    for (int k = 1; k < 9; k++)
+                    for (int k = (int)CenterNearbyGridPoints.CircleType.inner; k < (int)CenterNearbyGridPoints.CircleType.outer; k++)
                     {
                         int ii = center_grid_point.ii + CenterNearbyGridPoints.ii_nearpoint_index[k];
                         int jj = center_grid_point.jj + CenterNearbyGridPoints.jj_nearpoint_index[k];
@@ -540,7 +540,7 @@ namespace ContourMap
                     }
 
                     //  4―13位置的连通域的一致性判断
-                    for (int k = 9; k < 13; k++)
+                    for (int k = (int)CenterNearbyGridPoints.CircleType.outer; k < (int)CenterNearbyGridPoints.CircleType.count; k++)
                     {
                         GridPoint bordered_point1 = grid_geometrization.GetGridPoint(center_grid_point.ii + CenterNearbyGridPoints.ii_nearpoint_index[k - 8], center_grid_point.jj + CenterNearbyGridPoints.jj_nearpoint_index[k - 8]);
 
@@ -765,7 +765,7 @@ namespace ContourMap
                         //  如果该网格点为断层边附近的点，那么4―13内的点的connected_region_id应该改为-1
                         if (grid_point.FaultEndPointRectangle != null)
                         {
-                            for (int k = 1; k < 13; k++)
+                            for (int k = (int)CenterNearbyGridPoints.CircleType.inner; k < (int)CenterNearbyGridPoints.CircleType.count; k++)
                             {
                                 int ii = grid_point.ii + CenterNearbyGridPoints.ii_nearpoint_index[k];
                                 int jj = grid_point.jj + CenterNearbyGridPoints.jj_nearpoint_index[k];

@@ -1049,7 +1049,7 @@ namespace ContourMap
 
             // Entries 1..8 of the offset table are the eight neighbours; faults on edges from the
             // owner to them are candidates.
-            for (int j = 1; j < 9; j++)
+            for (int j = (int)CenterNearbyGridPoints.CircleType.inner; j < (int)CenterNearbyGridPoints.CircleType.outer; j++)
             {
                 int ii = owner_grid_point.ii + CenterNearbyGridPoints.ii_nearpoint_index[j];
                 int jj = owner_grid_point.jj + CenterNearbyGridPoints.jj_nearpoint_index[j];
@@ -1073,7 +1073,7 @@ namespace ContourMap
             }
             // Entries 9..12 are two steps out along the axes. Each is paired with the neighbour j
             // - 8 on the same side, so the edge checked runs from ring 1 to ring 2.
-            for (int j = 9; j < 13; j++)
+            for (int j = (int)CenterNearbyGridPoints.CircleType.outer; j < (int)CenterNearbyGridPoints.CircleType.count; j++)
             {
                 GridPoint gp1 = GetGridPoint(
                     owner_grid_point.ii + CenterNearbyGridPoints.ii_nearpoint_index[j - 8],
