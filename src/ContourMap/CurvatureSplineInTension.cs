@@ -884,19 +884,19 @@ namespace ContourMap
 
             // Holds the largest change seen in a sweep. It is reset at the start of each sweep, so
             // it is compared against the current sweep only.
-            double previous_precision = float.MinValue;
-            List<GridPoint> arrays = new List<GridPoint>();
+            double max_change = float.MinValue;
+            List<GridPoint> watched_grid_points = new List<GridPoint>();
 
             // These fixed grid indices are checked below for fault virtual points that touch them;
             // their change counts toward the convergence measure like any other.
-            arrays.Add(this.grid_geometrization.GetGridPoint(26, 36));
-            arrays.Add(this.grid_geometrization.GetGridPoint(27, 37));
-            arrays.Add(this.grid_geometrization.GetGridPoint(27, 38));
-            arrays.Add(this.grid_geometrization.GetGridPoint(28, 39));
+            watched_grid_points.Add(this.grid_geometrization.GetGridPoint(26, 36));
+            watched_grid_points.Add(this.grid_geometrization.GetGridPoint(27, 37));
+            watched_grid_points.Add(this.grid_geometrization.GetGridPoint(27, 38));
+            watched_grid_points.Add(this.grid_geometrization.GetGridPoint(28, 39));
 
             do
             {
-                previous_precision = float.MinValue;
+                max_change = float.MinValue;
 
                 for (int i = 0; i < grid_geometrization.LineCount; i++)
                 {
@@ -941,9 +941,9 @@ namespace ContourMap
                                 }
                             }
 
-                            if (Math.Abs(elevation - grid_point.Elevation) > previous_precision)
+                            if (Math.Abs(elevation - grid_point.Elevation) > max_change)
                             {
-                                previous_precision = Math.Abs(elevation - grid_point.Elevation);
+                                max_change = Math.Abs(elevation - grid_point.Elevation);
                             }
                             // The new value is written at once, so later points in the same sweep
                             // already use it. This is Gauss-Seidel rather than Jacobi.
@@ -1000,9 +1000,9 @@ namespace ContourMap
 
                         for (int j = 0; j < virtual_point.GridPointList.Count; j++)
                         {
-                            if (arrays.IndexOf(virtual_point.GridPointList[j]) != -1)
+                            if (watched_grid_points.IndexOf(virtual_point.GridPointList[j]) != -1)
                             {
-                                previous_precision = Math.Max(previous_precision, Math.Abs(elevation - virtual_point.Elevation));
+                                max_change = Math.Max(max_change, Math.Abs(elevation - virtual_point.Elevation));
                                 break;
                             }
                         }
@@ -1032,9 +1032,9 @@ namespace ContourMap
                         }
                     }
 
-                    if (Math.Abs(elevation - virtual_point.Elevation) > previous_precision)
+                    if (Math.Abs(elevation - virtual_point.Elevation) > max_change)
                     {
-                        previous_precision = Math.Abs(elevation - virtual_point.Elevation);
+                        max_change = Math.Abs(elevation - virtual_point.Elevation);
                     }
 
                     virtual_point.Elevation = elevation;
@@ -1042,7 +1042,7 @@ namespace ContourMap
 
                 iterativeCount++;
 
-            } while (previous_precision > this.iterative_precision
+            } while (max_change > this.iterative_precision
                 && iterativeCount < iterative_max_count);
 
             Logger.Instance.PrintLine(string.Format("Iterative Count:{0}", iterativeCount));
@@ -1050,7 +1050,7 @@ namespace ContourMap
 
 
         //  该方法构造的字典形式为<这个网格点，在断层上的虚拟点,这个点为断层的两个端点之一
-        private void ParseGridPointsNearbyFaultEndPoint2()
+        private void AverageGridPointsNearbyFaultEndPoint()
         {
             int time = Timer.Instance.Add();
 
@@ -1077,7 +1077,7 @@ namespace ContourMap
                 }
             }
 
-            Logger.Instance.PrintLine("ParseGridPointsNearbyFaultEndPoint2()", Timer.Instance.Elapse(time));
+            Logger.Instance.PrintLine("AverageGridPointsNearbyFaultEndPoint()", Timer.Instance.Elapse(time));
         }
 
         public void Start()
@@ -1107,7 +1107,7 @@ namespace ContourMap
             SolveIterativeEquations();
 
             //  重新对端口附近的点集赋值
-            ParseGridPointsNearbyFaultEndPoint2();
+            AverageGridPointsNearbyFaultEndPoint();
         }
     }
 }

@@ -122,11 +122,11 @@ namespace ContourMap {
         }
 
 
-        public Edge(int point1, int point2, TYPE __type)
+        public Edge(int point1, int point2, TYPE type)
         {
             p1 = point1;
             p2 = point2;
-            _type = __type;
+            _type = type;
             triangle = new int[2] { -1, -1 };
             searched = false;
         }

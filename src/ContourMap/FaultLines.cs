@@ -175,20 +175,20 @@ namespace ContourMap
 						// Every other line that the end can be joined to inserts its own point at
 						// the front. Several joins stack up, each one moving the earlier ones
 						// back.
-						Point gross_point = new Point();
-						int gross_point_index = other_faultline.JoinToFaultLine(p, other_p, ref gross_point);
-						if (gross_point_index != -1)
+						Point join_point = new Point();
+						int join_segment_index = other_faultline.JoinToFaultLine(p, other_p, ref join_point);
+						if (join_segment_index != -1)
 						{
-							FaultPoint fp = new FaultPoint(gross_point.X, gross_point.Y, FaultPoint.TYPE.eAdded);
+							FaultPoint fp = new FaultPoint(join_point.X, join_point.Y, FaultPoint.TYPE.eAdded);
 							faultline.Insert(0, fp);
 							
-							FaultLineAndFaultLine faultlineandfaultline = new FaultLineAndFaultLine(gross_point.X, gross_point.Y);
+							FaultLineAndFaultLine faultlineandfaultline = new FaultLineAndFaultLine(join_point.X, join_point.Y);
 							faultlineandfaultline.faultline = faultline;
 							faultlineandfaultline.start = 0;
 							faultlineandfaultline.end = 1;
 							faultlineandfaultline.other_faultline = other_faultline;
-							faultlineandfaultline.other_start = gross_point_index;
-							faultlineandfaultline.other_end = gross_point_index + 1;
+							faultlineandfaultline.other_start = join_segment_index;
+							faultlineandfaultline.other_end = join_segment_index + 1;
 							fp.search_point = faultlineandfaultline;
 							
 						}
@@ -208,22 +208,22 @@ namespace ContourMap
 						{
 							continue;
 						}
-						Point gross_point = new Point();
-						int gross_point_index = other_faultline.JoinToFaultLine(p, other_p, ref gross_point);
-						if (gross_point_index != -1)
+						Point join_point = new Point();
+						int join_segment_index = other_faultline.JoinToFaultLine(p, other_p, ref join_point);
+						if (join_segment_index != -1)
 						{
-							FaultPoint fp = new FaultPoint(gross_point.X, gross_point.Y, FaultPoint.TYPE.eAdded);
+							FaultPoint fp = new FaultPoint(join_point.X, join_point.Y, FaultPoint.TYPE.eAdded);
 							faultline.Add(fp);
 							
-							FaultLineAndFaultLine faultlineandfaultline = new FaultLineAndFaultLine(gross_point.X, gross_point.Y);
+							FaultLineAndFaultLine faultlineandfaultline = new FaultLineAndFaultLine(join_point.X, join_point.Y);
 							faultlineandfaultline.faultline = faultline;
 							// Uses Count after Add, so the start and end cover the new last
 							// segment.
 							faultlineandfaultline.start = faultline.Count - 2;
 							faultlineandfaultline.end = faultline.Count - 1;
 							faultlineandfaultline.other_faultline = other_faultline;
-							faultlineandfaultline.other_start = gross_point_index;
-							faultlineandfaultline.other_end = gross_point_index + 1;
+							faultlineandfaultline.other_start = join_segment_index;
+							faultlineandfaultline.other_end = join_segment_index + 1;
 							fp.search_point = faultlineandfaultline;
 						}
 					}

@@ -1501,7 +1501,7 @@ namespace ContourMap
         /// </summary>
         /// <param name="pt"></param>
         /// <returns></returns>
-        private bool InRectangleReion(Utilities.Geometry.Point pt)
+        private bool InRectangleRegion(Utilities.Geometry.Point pt)
         {
             return (pt.X >= current_x_min && pt.X <= current_x_max && pt.Y >= current_y_min && pt.Y <= current_y_max);
         }
@@ -1514,7 +1514,7 @@ namespace ContourMap
         public bool PointInGrid(Utilities.Geometry.Point pt, ref int i, ref int j)
         {
             i = j = -1;
-            if (InRectangleReion(pt))
+            if (InRectangleRegion(pt))
             {
                 j = (int)((pt.X - current_x_min) / x_interval);
                 i = (int)((pt.Y - current_y_min) / y_interval);

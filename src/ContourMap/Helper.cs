@@ -27,34 +27,34 @@ namespace ContourMap
             // steps by 2, so neighbouring windows share their end point and the pieces join up.
             for (int j = 0; !(j + 2 > pointf.Length || !closed) || (j + 2 < pointf.Length && !closed); j += 2)
             {
-                List<PointF> LastPoint = new List<PointF>(4);
-                LastPoint.Add(pointf[j]);
-                LastPoint.Add(pointf[j + 1]);
+                List<PointF> window_points = new List<PointF>(4);
+                window_points.Add(pointf[j]);
+                window_points.Add(pointf[j + 1]);
                 // The modulo only wraps for a closed curve when j + 2 == Length, which brings the
                 // last window back to pointf[0].
-                LastPoint.Add(pointf[((j + 2) + pointf.Length) % pointf.Length]);
+                window_points.Add(pointf[((j + 2) + pointf.Length) % pointf.Length]);
                 // With three points left, a closed curve adds the wrapped next point so the last
                 // window has four points.
                 if (pointf.Length - j - 3 == 0)
                 {
                     if (closed)
                     {
-                        LastPoint.Add(pointf[((j + 3) + pointf.Length) % pointf.Length]);
+                        window_points.Add(pointf[((j + 3) + pointf.Length) % pointf.Length]);
                     }
                 }
                 else if (pointf.Length - j - 3 == 1)
                 {
                     if (!closed)
                     {
-                        LastPoint.Add(pointf[((j + 3) + pointf.Length) % pointf.Length]);
+                        window_points.Add(pointf[((j + 3) + pointf.Length) % pointf.Length]);
                     }
                 }
-                IList<double> x = new List<double>(LastPoint.Count);
-                IList<double> y = new List<double>(LastPoint.Count);
-                for (int i = 0; i < LastPoint.Count; i++)
+                IList<double> x = new List<double>(window_points.Count);
+                IList<double> y = new List<double>(window_points.Count);
+                for (int i = 0; i < window_points.Count; i++)
                 {
-                    x.Add(LastPoint[i].X);
-                    y.Add(LastPoint[i].Y);
+                    x.Add(window_points[i].X);
+                    y.Add(window_points[i].Y);
                 }
                 interX = Barycentric.InterpolatePolynomialEquidistant(0, 10, x);
                 interY = Barycentric.InterpolatePolynomialEquidistant(0, 10, y);
@@ -95,32 +95,32 @@ namespace ContourMap
             // used only to shape that span.
             for (int j = 0; j < pointf.Length; j++)
             {
-                List<PointF> LastPoint = new List<PointF>(4);
+                List<PointF> window_points = new List<PointF>(4);
                 if (closed)
                 { 
-                    LastPoint.Add(pointf[(j - 1 + pointf.Length) % pointf.Length]);
-                    LastPoint.Add(pointf[(j + pointf.Length) % pointf.Length]);
-                    LastPoint.Add(pointf[(j + 1 + pointf.Length) % pointf.Length]);
-                    LastPoint.Add(pointf[(j + 2 + pointf.Length) % pointf.Length]);
+                    window_points.Add(pointf[(j - 1 + pointf.Length) % pointf.Length]);
+                    window_points.Add(pointf[(j + pointf.Length) % pointf.Length]);
+                    window_points.Add(pointf[(j + 1 + pointf.Length) % pointf.Length]);
+                    window_points.Add(pointf[(j + 2 + pointf.Length) % pointf.Length]);
                 }
                 else
                 {
                     if (!(j - 1 < 0))
-                        LastPoint.Add(pointf[j - 1]);
-                    LastPoint.Add(pointf[j]);
+                        window_points.Add(pointf[j - 1]);
+                    window_points.Add(pointf[j]);
                     if(j+1<pointf.Length)
-                        LastPoint.Add(pointf[j + 1]);
+                        window_points.Add(pointf[j + 1]);
                     if(j+2<pointf.Length)
-                        LastPoint.Add(pointf[j + 2]);
+                        window_points.Add(pointf[j + 2]);
                 }
                 // Each point gets a parameter ten units apart. pointf[j] always sits at (j + 1) *
                 // 10, so the drawn range below always runs from pointf[j] to pointf[j + 1].
-                IList<double> T = new List<double>(LastPoint.Count);
-                IList<double> x = new List<double>(LastPoint.Count);
-                IList<double> y = new List<double>(LastPoint.Count);
+                IList<double> T = new List<double>(window_points.Count);
+                IList<double> x = new List<double>(window_points.Count);
+                IList<double> y = new List<double>(window_points.Count);
 
 
-                for (int i = 0; i < LastPoint.Count; i++)
+                for (int i = 0; i < window_points.Count; i++)
                 {
                     // An open curve has no point before pointf[0]. Shifting the parameters by one
                     // step keeps pointf[0] at 10 instead of 0.
@@ -132,12 +132,12 @@ namespace ContourMap
                     {
                         T.Add((j + i) * 10);
                     }
-                    x.Add(LastPoint[i].X);
-                    y.Add(LastPoint[i].Y);
+                    x.Add(window_points[i].X);
+                    y.Add(window_points[i].Y);
                 }
                 // On an open curve the last j has only two points (j - 1 and j). It is skipped, so
                 // the curve ends at the last point reached by the span from j = Length - 2.
-                if (LastPoint.Count < 3)
+                if (window_points.Count < 3)
                     continue;
                 interX = MathNet.Numerics.Interpolate.Polynomial(T, x);
                 interY = MathNet.Numerics.Interpolate.Polynomial(T, y);
@@ -167,14 +167,14 @@ namespace ContourMap
             // minimum of three points.
             if (processor == null || pointf.Length <= 0)
                 return ;
-            ControlPoint[] Points = new ControlPoint[pointf.Length];
+            ControlPoint[] control_points = new ControlPoint[pointf.Length];
             for (int i = 0; i < pointf.Length; i++)
             {
-                Points[i] = ControlPoint.Zero;
-                Points[i].x = pointf[i].X;
-                Points[i].y = pointf[i].Y;
+                control_points[i] = ControlPoint.Zero;
+                control_points[i].x = pointf[i].X;
+                control_points[i].y = pointf[i].Y;
             }
-            QuadraticBSpline bSpline = new QuadraticBSpline(Points);
+            QuadraticBSpline bSpline = new QuadraticBSpline(control_points);
             if (processor.GetType() == typeof(System.Drawing.Drawing2D.GraphicsPath))
             {
                 GraphicsPath gp = processor as GraphicsPath;

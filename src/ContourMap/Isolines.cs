@@ -297,7 +297,7 @@ namespace ContourMap
 
 		/// <summary>
 		/// Drops all computed data and releases the sub-objects, leaving them null. Later steps
-		/// such as Update and ExcuteGridding rebuild them.
+		/// such as Update and ExecuteGridding rebuild them.
 		/// </summary>
 		private void Clear()
 		{
@@ -376,7 +376,7 @@ namespace ContourMap
             if (sampling_datatable_update || fault_datatable_update)
             {
                 Clear();
-                ExcuteGridding();
+                ExecuteGridding();
                 //高程更新标志
                 pathsStatusChanged = true;
                 isolineStatusChanged = true;
@@ -404,7 +404,7 @@ namespace ContourMap
                 // tracing.
                 if (GriddingGeometrization.GridDataList == null)
                 {
-                    ExcuteGridding();
+                    ExecuteGridding();
                 }
                 if (link_notes.IsLinkNoteVisible)
                 {
@@ -494,10 +494,10 @@ namespace ContourMap
 
         /// <summary>
         /// Without fault lines the samples are gridded by Kriging. With fault lines, the curvature
-        /// spline in tension is used, and it receives the faults. Triangulate runs before Start
+        /// spline in tension is used, and it receives the faults. CreateBorderLines runs before Start
         /// because it reads the corners of the grid geometry just taken from the gridder.
         /// </summary>
-        private void ExcuteGridding()
+        private void ExecuteGridding()
         {
             if (faultlines == null)
             {
@@ -515,7 +515,7 @@ namespace ContourMap
                 Kriging kriging = new Kriging(SamplingDataTable);
                 this.sampling_data = kriging.sampling_data;
                 this.GriddingGeometrization = kriging.grid_geometrization;
-                Triangulate();
+                CreateBorderLines();
                 kriging.Start();
             }
             else
@@ -523,7 +523,7 @@ namespace ContourMap
                 CurvatureSplineInTension curvatureSplineInTension = new CurvatureSplineInTension(SamplingDataTable, faultlines);
                 this.sampling_data = curvatureSplineInTension.sampling_data;
                 this.GriddingGeometrization = curvatureSplineInTension.grid_geometrization;
-                Triangulate();
+                CreateBorderLines();
                 curvatureSplineInTension.Start();
             }
         }
@@ -548,7 +548,7 @@ namespace ContourMap
         /// to 0. That is top, right, bottom and left, going round the rectangle once. Corner 0 is
         /// left-top, 3 right-top, 2 right-bottom and 1 left-bottom.
         /// </summary>
-        private void Triangulate()
+        private void CreateBorderLines()
         {
             borderlines = new BorderLines(GriddingGeometrization);
             BorderLine2 borderline = new BorderLine2();
@@ -1005,9 +1005,9 @@ namespace ContourMap
                             Point fp1 = fl[point_index];
                             Point fp2 = fl[point_index + 1];
 
-                            Point eee1 = GriddingGeometrization.GetGridPoint(edge_1.p1);
-                            Point eee2 = GriddingGeometrization.GetGridPoint(edge_1.p2);
-                            Utilities.Geometry.Point ppp1 = Lines.PointOfIntersect(fp1, fp2, eee1, eee2);
+                            Point edge_p1 = GriddingGeometrization.GetGridPoint(edge_1.p1);
+                            Point edge_p2 = GriddingGeometrization.GetGridPoint(edge_1.p2);
+                            Utilities.Geometry.Point ppp1 = Lines.PointOfIntersect(fp1, fp2, edge_p1, edge_p2);
                             p1 = new Point(ppp1.X, ppp1.Y, grid1.Elevation);
 
                             fault_index = edge_2.FaultIndexList[faultindex2];
@@ -1016,9 +1016,9 @@ namespace ContourMap
                             fp1 = fl[point_index];
                             fp2 = fl[point_index + 1];
 
-                            eee1 = GriddingGeometrization.GetGridPoint(edge_2.p1);
-                            eee2 = GriddingGeometrization.GetGridPoint(edge_2.p2);
-                            ppp1 = Lines.PointOfIntersect(fp1, fp2, eee1, eee2);
+                            edge_p1 = GriddingGeometrization.GetGridPoint(edge_2.p1);
+                            edge_p2 = GriddingGeometrization.GetGridPoint(edge_2.p2);
+                            ppp1 = Lines.PointOfIntersect(fp1, fp2, edge_p1, edge_p2);
                             p2 = new Point(ppp1.X, ppp1.Y, grid2.Elevation);
                         }
                         else
@@ -1196,8 +1196,8 @@ namespace ContourMap
                 Point fp2 = fl[pointindex+1];
                 //求边与断层的交点
                 Utilities.Geometry.Point ppp1 = Lines.PointOfIntersect(fp1, fp2, grid_p1, grid_p2);
-                Point iii = new Point(ppp1.X, ppp1.Y);
-                double dist = Lines.TwoPointDistance(iii, cur_edge_p1);
+                Point crossing = new Point(ppp1.X, ppp1.Y);
+                double dist = Lines.TwoPointDistance(crossing, cur_edge_p1);
                 if (dist < near_distance)
                 {
                     near_distance = dist;
@@ -1553,7 +1553,7 @@ namespace ContourMap
 			sampling_data.Import(stream_reader);
 			GriddingGeometrization.Import1(stream_reader);
 			GriddingGeometrization.Import2(stream_reader);
-			Triangulate();
+			CreateBorderLines();
 		}
 
 		public void Import(string filename)
@@ -1792,7 +1792,7 @@ namespace ContourMap
                     {
                         continue;
                     }
-                    List<SubIsolineToRegion> tt = new List<SubIsolineToRegion>();
+                    List<SubIsolineToRegion> pieces = new List<SubIsolineToRegion>();
                     SubIsoline min_elevation_subisoline = null;
                     SubIsoline max_elevation_subisoline = null;
                     do
@@ -1809,7 +1809,7 @@ namespace ContourMap
                                     SubIsolineToRegion tmp = new SubIsolineToRegion((SubIsoline)null);
                                     tmp.last_point = new Point(start_point.X, start_point.Y);
                                     tmp.next_point = new Point(end_point.X, end_point.Y);
-                                    tt.Add(tmp);
+                                    pieces.Add(tmp);
                                 }
                                 UpdateIterativeSearchVector(ref start_point, ref end_point);
                                 break;
@@ -1856,7 +1856,7 @@ namespace ContourMap
                                         {
                                             tmp.dir = SubIsolineToRegion.Dir.eTailToHead;
                                         }
-                                        tt.Add(tmp);
+                                        pieces.Add(tmp);
                                     }
                                 }
                                 UpdateIterativeSearchVector(ref start_point, ref end_point);
@@ -1866,9 +1866,9 @@ namespace ContourMap
 
                     GraphicsPath path = new GraphicsPath();
                     path.StartFigure();
-                    for (int k = 0; k < tt.Count; ++k)
+                    for (int k = 0; k < pieces.Count; ++k)
                     {
-                        SubIsolineToRegion isoline2region = tt[k];
+                        SubIsolineToRegion isoline2region = pieces[k];
                         SubIsoline subisoline = isoline2region.subisoline;
                         if (subisoline != null)
                         {
@@ -1896,7 +1896,7 @@ namespace ContourMap
                     path.Dispose();
                     FillingRegion region = new FillingRegion();
                     region.region_type = FillingRegion.RegionType.eOpen;
-                    region.subisolineToRegionList.AddRange(tt);
+                    region.subisolineToRegionList.AddRange(pieces);
                     // Every region must map to a traced isoline; otherwise an exception is thrown.
                     // Filling therefore needs a hashtable entry for the chosen level.
                     if (IsolineHashtable.ContainsKey(elevation))
@@ -1974,9 +1974,8 @@ namespace ContourMap
                 return Math.Min(subisoline1.Elevation, subisoline2.Elevation);
             }
 
-            double tt = 0;
             SubIsoline subisoline = subisoline1 == null ? subisoline2 : subisoline1;
-            tt = subisoline.Elevation;
+            double elevation = subisoline.Elevation;
 
             for (int i = 0; i < subisoline.Count; ++i)
             {
@@ -1985,7 +1984,7 @@ namespace ContourMap
                 {
                     continue;
                 }
-                List<Point> ppp = new List<Point>();
+                List<Point> triangle_points = new List<Point>();
                 for (int j = 0; j < 2; ++j)
                 {
                     int cur_triangle_index = edge.GetTriangle(j);
@@ -1995,42 +1994,42 @@ namespace ContourMap
                     }
                     Triangle cur_triangle = TriangleSearchList[cur_triangle_index];
                     Point point = GriddingGeometrization.GetGridPoint(cur_triangle.p1).Clone();
-                    if (ppp.IndexOf(point) == -1)
+                    if (triangle_points.IndexOf(point) == -1)
                     {
-                        ppp.Add(point);
+                        triangle_points.Add(point);
                     }
                     point = GriddingGeometrization.GetGridPoint(cur_triangle.p2).Clone();
-                    if (ppp.IndexOf(point) == -1)
+                    if (triangle_points.IndexOf(point) == -1)
                     {
-                        ppp.Add(point);
+                        triangle_points.Add(point);
                     }
                     point = GriddingGeometrization.GetGridPoint(cur_triangle.p3).Clone();
-                    if (ppp.IndexOf(point) == -1)
+                    if (triangle_points.IndexOf(point) == -1)
                     {
-                        ppp.Add(point);
+                        triangle_points.Add(point);
                     }
                 }
                 int k = 0;
-                for (; k < ppp.Count; ++k)
+                for (; k < triangle_points.Count; ++k)
                 {
-                    Point point = ppp[k];
+                    Point point = triangle_points[k];
                     if (path.IsVisible(point.ToPointF()))
                     {
-                        if (point.Elevation - tt < 0)
+                        if (point.Elevation - elevation < 0)
                         {
-                            tt = GetSmallerElevation(tt);
+                            elevation = GetSmallerElevation(elevation);
                         }
                         break;
                     }
                 }
                 // Only the first edge with a node inside the path decides. Setting i to Count ends
                 // the outer loop.
-                if (k != ppp.Count)
+                if (k != triangle_points.Count)
                 {
                     i = subisoline.Count;
                 }
             }
-            return tt;
+            return elevation;
         }
 
         /// <summary>

@@ -73,7 +73,7 @@ namespace ContourMap
     }
     private void SingleCalculate(Point point, SearchStrategy search_strategy)
     {
-      SetupBMaxtrix(point, search_strategy);  //创建B矩阵
+      SetupBMatrix(point, search_strategy);  //创建B矩阵
       MathNet.Numerics.LinearAlgebra.Matrix<double> results = Solve(); //解矩阵方程组
       // Writes the result into the grid point returned by GetGridPoint, so the grid holds the
       // values after Start.
@@ -117,7 +117,7 @@ namespace ContourMap
         }
       }
     }
-    private void SetupBMaxtrix(Point point, SearchStrategy search_strategy)
+    private void SetupBMatrix(Point point, SearchStrategy search_strategy)
     {
       //计算并设置B矩阵
       int t_count = search_strategy.GetReferencePointCount();

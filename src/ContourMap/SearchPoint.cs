@@ -95,18 +95,18 @@ namespace ContourMap
 		/// <returns></returns>
 		static public int Comparer(SearchPoint p1, SearchPoint p2)
 		{
-			int xLineIndex1 = (int)p1.user_data;
-			double lineAngle1 = (double)p1.user_data2;
-			int xLineIndex2 = (int)p2.user_data;
-			double lineAngle2 = (double)p2.user_data2;
+			int insert_index1 = (int)p1.user_data;
+			double distance1 = (double)p1.user_data2;
+			int insert_index2 = (int)p2.user_data;
+			double distance2 = (double)p2.user_data2;
 
-			if (xLineIndex1 == xLineIndex2)
+			if (insert_index1 == insert_index2)
 			{
-				if (lineAngle1 == lineAngle2)
+				if (distance1 == distance2)
 				{
 					return 0;
 				}
-				else if (lineAngle1 < lineAngle2)
+				else if (distance1 < distance2)
 				{
 					return -1;
 				}
@@ -117,7 +117,7 @@ namespace ContourMap
 			}
 			else
 			{
-				if (xLineIndex1 < xLineIndex2)
+				if (insert_index1 < insert_index2)
 				{
 					return -1;
 				}
