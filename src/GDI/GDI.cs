@@ -32,7 +32,7 @@ namespace GDI
     /// These values follow the Win32 stock object indices. There is no entry 9, and HOLLOW_BRUSH is
     /// the same object as NULL_BRUSH.
     /// </summary>
-    public enum StockBrushType : int
+    public enum StockObjects : int
     {
         WHITE_BRUSH = 0,
         LTGRAY_BRUSH = 1,

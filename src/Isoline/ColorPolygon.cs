@@ -68,9 +68,9 @@ namespace Isoline
                 this[i] = tempcolor;
                 color_count += GetColorCountFromLine(color1, color2);
             }
-            ColorPoint __tempcolor = this[this.Count - 1];
-            __tempcolor.index = base_index + this.color_count;
-            this[this.Count - 1] = __tempcolor;
+            ColorPoint last_color = this[this.Count - 1];
+            last_color.index = base_index + this.color_count;
+            this[this.Count - 1] = last_color;
         }
 
         // 判断某个索引 是否存在于两个元素当中 是则返回true并且返回两个颜色的索引 和 index相隔的系数 这样可以计算出中间颜色
@@ -88,7 +88,7 @@ namespace Isoline
                 {
                     start = i;
                     end = i + 1;
-                    factor = (float)(index - color1.index) / (float)(color2.index - color1.index);
+                    factor = (float)(index - color1.index) / (color2.index - color1.index);
                     return true;
                 }
             }

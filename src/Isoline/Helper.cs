@@ -57,8 +57,8 @@ namespace Isoline
                 IList<double> yls = new List<double>(localpoints.Count);
                 for (int j = 0; j < localpoints.Count; j++)
                 {
-                    xls.Add((double)localpoints[j].X);
-                    yls.Add((double)localpoints[j].Y);
+                    xls.Add(localpoints[j].X);
+                    yls.Add(localpoints[j].Y);
                 }
                 intp1.Init(0, 10, xls);
                 intp2.Init(0, 10, yls);
@@ -131,30 +131,30 @@ namespace Isoline
                         localpoints.Add(pointf[i + 2]);
                     }
                 }
+                IList<double> ts = new List<double>(localpoints.Count);
                 IList<double> xs = new List<double>(localpoints.Count);
-                IList<double> ys1 = new List<double>(localpoints.Count);
-                IList<double> ys2 = new List<double>(localpoints.Count);
+                IList<double> ys = new List<double>(localpoints.Count);
                 for (int j = 0; j < localpoints.Count; j++)
                 {
                     // With no point before the first on an open curve, parameters are shifted by
                     // one to keep point 0 at 10.
                     if (i == 0 && !closed)
                     {
-                        xs.Add((i + j + 1) * 10);
+                        ts.Add((i + j + 1) * 10);
                     }
                     else
                     {
-                        xs.Add((i + j) * 10);
+                        ts.Add((i + j) * 10);
                     }
-                    ys1.Add((double)localpoints[j].X);
-                    ys2.Add((double)localpoints[j].Y);
+                    xs.Add(localpoints[j].X);
+                    ys.Add(localpoints[j].Y);
                 }
                 // Windows with fewer than 3 points are skipped, so an open curve draws nothing
                 // past its last point.
                 if (localpoints.Count >= 3)
                 {
-                    intp1.Init(xs, ys1);
-                    intp2.Init(xs, ys2);
+                    intp1.Init(ts, xs);
+                    intp2.Init(ts, ys);
                     for (double j = (i + 1) * 10; j < (i + 2) * 10; j = j + 1)
                     {
                         if (processor.GetType() == typeof(GDI.GDIDraw))

@@ -346,9 +346,9 @@ namespace Isoline
                 int i;
                 for (i = 0; i < 2; ++i)
                 {
-                    int type = current_edge.GetTriangle(i);
-                    if (type == -1) continue;             // 此边指向一个空三角
-                    Triangle triangle = TriangleSearchList[type];
+                    int triangle_index = current_edge.GetTriangle(i);
+                    if (triangle_index == -1) continue;             // 此边指向一个空三角
+                    Triangle triangle = TriangleSearchList[triangle_index];
                     if (triangle.Searched == true) continue;        // 若三角形已经搜索过，则直接跳过.
                     // 遍历当前三角形的所有的边缘
                     for (int j = 0; j < 3; ++j)
@@ -577,7 +577,7 @@ namespace Isoline
             {
                 Point point = point_list[i];
                 SolidBrush sb = new SolidBrush(Color.Black);
-                g.FillEllipse(sb, (float)point.X - 2, (float)point.Y - 2, 4, 4); 
+                g.FillEllipse(sb, point.X - 2, point.Y - 2, 4, 4); 
                 sb.Dispose();
             }
         }
@@ -607,7 +607,7 @@ namespace Isoline
                 Point point_tmp1 = point_list[i % point_list.Count];
                 Point point_tmp2 = point_list[(i + 1) % point_list.Count];
                 Pen pen = new Pen(Color.Black);
-                g.DrawLine(pen, (float)(point_tmp1.X), (float)(point_tmp1.Y), (float)(point_tmp2.X), (float)(point_tmp2.Y));
+                g.DrawLine(pen, point_tmp1.X, point_tmp1.Y, point_tmp2.X, point_tmp2.Y);
                 pen.Dispose();
             }   
         }
@@ -635,7 +635,6 @@ namespace Isoline
             {
                 foreach (DictionaryEntry entry in IsolineHashtable)
                 {
-                    float elevation = Convert.ToSingle(entry.Key);
                     Isoline isoline = (Isoline)entry.Value;
 
                     for (int i = 0; i < isoline.GetSubIsolineCount(); ++i)
@@ -653,7 +652,6 @@ namespace Isoline
             // 绘制隔离线数值标示，放在上面避免点重复绘制2次
             foreach (DictionaryEntry entry in IsolineHashtable)
             {
-                float elevation = Convert.ToSingle(entry.Key);
                 Isoline isoline = (Isoline)entry.Value;
 
                 for (int j = 0; j < isoline.GetSubIsolineCount(); ++j)
@@ -667,10 +665,10 @@ namespace Isoline
                         
 
                         PointF[] point_list = new PointF[2] { new PointF(), new PointF() };
-                        point_list[0].X = (float)(isoline_point1.point.X);
-                        point_list[0].Y = (float)(isoline_point1.point.Y);
-                        point_list[1].X = (float)(isoline_point2.point.X);
-                        point_list[1].Y = (float)(isoline_point2.point.Y);
+                        point_list[0].X = isoline_point1.point.X;
+                        point_list[0].Y = isoline_point1.point.Y;
+                        point_list[1].X = isoline_point2.point.X;
+                        point_list[1].Y = isoline_point2.point.Y;
                         if (!matrix.IsIdentity)
                         {
                             matrix.TransformPointArray(point_list);
@@ -1100,7 +1098,6 @@ namespace Isoline
             closed_filling_regions.Clear();
             foreach (DictionaryEntry entry in IsolineHashtable)
             {
-                float value = Convert.ToSingle(entry.Key);
                 Isoline isoline = (Isoline)entry.Value;
                 for (int i = 0; i < isoline.GetSubIsolineCount(); ++i)
                 {
@@ -1129,13 +1126,13 @@ namespace Isoline
                     // Point equality compares values.
                     for (int j = 0; j < 2; ++j) 
                     {
-                        int type2 = edge.GetTriangle(j);
-                        if (type2 == -1) 
+                        int triangle_index = edge.GetTriangle(j);
+                        if (triangle_index == -1) 
                         {
                             continue;             // 此边指向一个空三角
                         }
 
-                        Triangle triangle2 = TriangleSearchList[type2];
+                        Triangle triangle2 = TriangleSearchList[triangle_index];
                         Point point_temp = GridPointList[triangle2.p1].Clone();
                         if (triangle_points.IndexOf(point_temp) == -1)
                         {
@@ -1234,14 +1231,13 @@ namespace Isoline
             bool note_added = false;
             foreach (DictionaryEntry entry in IsolineHashtable)
             {
-                float elevation = Convert.ToSingle(entry.Key);
                 Isoline isoline = (Isoline)entry.Value;
                 for (int i = 0; i < isoline.GetSubIsolineCount(); ++i)
                 {
                     SubIsoline subisoline = isoline.GetSubIsoline(i);
                     // Every subisoline is offered the note line. The result is true if any of them
                     // accepted it.
-                    note_added = ( subisoline.AddIsolineNote(p1, p2) ? true : note_added );
+                    note_added = subisoline.AddIsolineNote(p1, p2) || note_added;
                 }
             }
             return note_added;
@@ -1293,7 +1289,6 @@ namespace Isoline
 
             foreach (DictionaryEntry entry in IsolineHashtable)
             {
-                float elevation = Convert.ToSingle(entry.Key);
                 Isoline isoline = (Isoline)entry.Value;
                 for (int i = 0; i < isoline.GetSubIsolineCount(); ++i)
                 {
@@ -1399,7 +1394,6 @@ namespace Isoline
 
             foreach (DictionaryEntry entry in IsolineHashtable)
             {
-                float elevation = Convert.ToSingle(entry.Key);
                 Isoline isoline = (Isoline)entry.Value;
                 for (int i = 0; i < isoline.GetSubIsolineCount(); ++i)
                 {
@@ -1465,7 +1459,6 @@ namespace Isoline
             IsSmoothing = true;
             foreach (DictionaryEntry entry in IsolineHashtable)
             {
-                float elevation = Convert.ToSingle(entry.Key);
                 Isoline isoline = (Isoline)entry.Value;
                 isoline.ReduceControlPoint(factor);
             }

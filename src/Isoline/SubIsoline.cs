@@ -478,9 +478,7 @@ namespace Isoline
             {
                 GDIDraw draw = new GDIDraw();
                 draw.Begin(graphics);
-                PointF[] point_array = null;
-                
-                point_array = ToPointArray(0, this.Count);
+                PointF[] point_array = ToPointArray(0, this.Count);
 
                 if( !matrix.IsIdentity )
                 {
@@ -490,7 +488,6 @@ namespace Isoline
                 for (int i = 0; i < point_array.Length; ++i)
                 {
                     PointF point1 = point_array[i % point_array.Length];
-                    PointF point2 = point_array[(i + 1) % point_array.Length];
                     if (i == this.cur_selected_index)
                     {
                         Rectangle xorRect = new Rectangle((int)point1.X - 4, (int)point1.Y - 4, 8, 8);
@@ -534,7 +531,6 @@ namespace Isoline
                 case OperationType.eAllControlPoint:
                     for (int i = 0; i < this.Count; ++i)
                     {
-                        int index = i;
                         this[i].user_data = 1;
                     }
                     break;
@@ -565,7 +561,6 @@ namespace Isoline
                             {
                                 for (int i = 0; i < this.Count; ++i)
                                 {
-                                    int index = i;
                                     this[i].user_data = 1;
                                 }
                             }
@@ -706,8 +701,7 @@ namespace Isoline
 
             if (IsSelected)
             {
-                PointF[] point_array = null;
-                point_array = ToPointArray(0, this.Count);
+                PointF[] point_array = ToPointArray(0, this.Count);
 
                 if( !matrix.IsIdentity )
                 {
@@ -717,7 +711,6 @@ namespace Isoline
                 for (int i = 0; i < point_array.Length; ++i)
                 {
                     PointF point1 = point_array[i % point_array.Length];
-                    PointF point2 = point_array[(i + 1) % point_array.Length];
                     if (i == this.cur_selected_index)
                     {
                         Rectangle xorRect = new Rectangle((int)point1.X - 4, (int)point1.Y - 4, 8, 8);

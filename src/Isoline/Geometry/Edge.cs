@@ -59,9 +59,6 @@ namespace Isoline.Geometry
         public Edge()
             : this(0, 0)
         {
-            _type = TYPE.invalid;
-            triangle = new int[] { -1, -1 };
-            searched = false;
         }
         public Edge(int point1, int point2)
         {
@@ -72,11 +69,11 @@ namespace Isoline.Geometry
             searched = false;
         }
 
-        public Edge(int point1, int point2,TYPE __type)
+        public Edge(int point1, int point2,TYPE type)
         {
             p1 = point1;
             p2 = point2;
-            _type = __type;
+            _type = type;
             triangle = new int[] { -1, -1 };
             searched =false; 
         }

@@ -213,8 +213,7 @@ namespace Isoline.Gridding
                 }
                 string strSeperator = " ,";
                 char[] Seperator = strSeperator.ToCharArray();
-                string[] Info = null;
-                Info = line.Split(Seperator, 4);
+                string[] Info = line.Split(Seperator, 4);
                 float _min = float.Parse(Info[0]);
                 float _max = float.Parse(Info[1]);
                 float _interval = float.Parse(Info[2]);
@@ -260,10 +259,9 @@ namespace Isoline.Gridding
                 }
                 string strSeperator = " ,";
                 char[] Seperator = strSeperator.ToCharArray();
-                string[] Info = null;
                 // Limiting the split to 3 leaves any extra fields attached to the elevation token,
                 // where the parse fails.
-                Info = line.Split(Seperator, 3);
+                string[] Info = line.Split(Seperator, 3);
                 float x = float.Parse(Info[0]);
                 float y = float.Parse(Info[1]);
                 float z = float.Parse(Info[2]);

@@ -120,7 +120,7 @@ namespace Isoline.Gridding
         public void SingleCalculate(Point point, SearchStrategy search_strategy)
         {
             float elevation;
-            SetupBMaxtrix(point, search_strategy);
+            SetupBMatrix(point, search_strategy);
             Matrix X = Solve();
             elevation = GetInterpolation(X, search_strategy);
             point.Elevation = elevation;
@@ -164,7 +164,7 @@ namespace Isoline.Gridding
                 }
         }
 
-        public void SetupBMaxtrix(Point point, SearchStrategy search_strategy)
+        public void SetupBMatrix(Point point, SearchStrategy search_strategy)
         {   
             int number = search_strategy.GetReferencePointCount();
             B = new Matrix(number + 1, 1);

@@ -37,10 +37,9 @@ namespace Isoline.Gridding
                 string space = " ,";
                 char[] sp = space.ToCharArray();
                
-                string[] str = null;
                 // The limit of 3 keeps everything after the second separator in the third field,
                 // so extra columns make the elevation parse fail.
-                str = data.Split(sp,3);
+                string[] str = data.Split(sp,3);
 
                 string m = str[0];
                 float x = float.Parse(m);
@@ -191,8 +190,7 @@ namespace Isoline.Gridding
                 string space = " ,";
                 char[] sp = space.ToCharArray();
                
-                string[] str = null;
-                str = data.Split(sp,3);
+                string[] str = data.Split(sp,3);
 
                 string m = str[0];
                 float x = float.Parse(m);
