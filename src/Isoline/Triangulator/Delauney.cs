@@ -150,15 +150,15 @@ namespace Isoline.Triangulator
                 Triangle triangle = TriangleList[i];
                 for (int j = 0; j < 3; ++j)
                 {
-                    Edge egde = triangle.GetEdge(j);
+                    Edge edge = triangle.GetEdge(j);
 
                     // IndexOf uses Equals, so a reversed duplicate counts as the same edge. This
                     // makes the pass quadratic in the number of edges.
-                    int index = EdgeList.IndexOf(egde);
+                    int index = EdgeList.IndexOf(edge);
                     if (index == -1)
                     {
-                        egde.LinkTriangle(i);
-                        EdgeList.Add(egde);
+                        edge.LinkTriangle(i);
+                        EdgeList.Add(edge);
                     }
                     else
                     {
@@ -167,9 +167,9 @@ namespace Isoline.Triangulator
 
                         // The shared edge is moved to the front as a clone; the Edge object
                         // returned by GetEdge is not kept for shared edges.
-                        Edge replaceEgde = originalEdge.Clone();
+                        Edge replaceEdge = originalEdge.Clone();
                         EdgeList.RemoveAt(index);
-                        EdgeList.Insert(0, replaceEgde);
+                        EdgeList.Insert(0, replaceEdge);
                     }
                    
                 }
@@ -186,8 +186,8 @@ namespace Isoline.Triangulator
 
             // Returns false when all three vertices share the same Y: the circumcircle is
             // undefined for collinear points.
-            bool bSuperTriangle = (Math.Abs(p1.Y - p2.Y) < float.Epsilon && Math.Abs(p2.Y - p3.Y) < float.Epsilon);
-            if (bSuperTriangle)
+            bool bSameY = (Math.Abs(p1.Y - p2.Y) < float.Epsilon && Math.Abs(p2.Y - p3.Y) < float.Epsilon);
+            if (bSameY)
                 return false;
 
             // When one side is horizontal its perpendicular bisector is vertical, so xc is its
