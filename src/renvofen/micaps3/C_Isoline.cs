@@ -77,7 +77,7 @@ namespace renvofen.micaps3
         public C_Isoline()
         {
             state = true;
-            this.property = new C_Isoline_Property(GlobalRes.iniObjFilename); ;
+            this.property = new C_Isoline_Property(GlobalRes.iniObjFilename);
             ContourPlat = new CContourLine();
             ContourPlat.addPntsSmooth = property.平滑加点;
             this.IsoColor = property.线条颜色;
@@ -179,19 +179,19 @@ namespace renvofen.micaps3
 
             //-- 设置加粗线条
 
-            string[] stcoaseValue = GlobalRes.ToStringArray(property.加粗线条);
+            string[] stCoarseValue = GlobalRes.ToStringArray(property.加粗线条);
             // The setting's first token is the count of bold values, and the values follow it.
             // Example: "2 500 588" makes lines at 500 and 588 drawn twice as wide.
-            int iValueTmp = Convert.ToInt32(stcoaseValue[0]);
-             coarseValue = new float[iValueTmp];
-            for (int i = 0; i < iValueTmp; i++)
+            int coarseCount = Convert.ToInt32(stCoarseValue[0]);
+             coarseValue = new float[coarseCount];
+            for (int i = 0; i < coarseCount; i++)
             {
-                coarseValue[i] = Convert.ToSingle(stcoaseValue[i + 1]);
+                coarseValue[i] = Convert.ToSingle(stCoarseValue[i + 1]);
             }
             //-- 结束
             //-- 设置指定显示
             string lineSelect;
-            int icsingleValue=0;
+            int singleCount=0;
             string[] arr;
             if (property.指定显示)
             {
@@ -200,14 +200,14 @@ namespace renvofen.micaps3
                 arr = GlobalRes.ToStringArray(lineSelect);
                 // Same count-then-values layout for the values to show alone. A count of 0 keeps
                 // the previous singleValue array.
-                icsingleValue = Convert.ToInt32(arr[0]);
-                if (icsingleValue > 0)
+                singleCount = Convert.ToInt32(arr[0]);
+                if (singleCount > 0)
                 {
-                    singleValue = new float[icsingleValue];
+                    singleValue = new float[singleCount];
                 }
-                for (int tmp1 = 0; tmp1 < icsingleValue; tmp1++)
+                for (int i = 0; i < singleCount; i++)
                 {
-                    singleValue[tmp1] = Convert.ToSingle(arr[tmp1 + 1]);
+                    singleValue[i] = Convert.ToSingle(arr[i + 1]);
 
                 }
             }
@@ -221,9 +221,9 @@ namespace renvofen.micaps3
 
             if (z_order > 13)
             {
-                int ii,ichile, jj;
+                int ii,valueIndex, jj;
                 Font cfont;
-                SolidBrush drawBruch;
+                SolidBrush drawBrush;
                 float x2 , y2, mx = 0, my = 0;
                 if (property.是否分段显示标注)
                 {
@@ -249,22 +249,22 @@ namespace renvofen.micaps3
                             if (property.指定显示)
                             {
                                 ((ContourLine)items[ii]).bVSingleLine = true;
-                                if (icsingleValue > 0)
+                                if (singleCount > 0)
                                 {
                                     ((ContourLine)items[ii]).fSingleValue = singleValue[0];
                                 }
                                 
-                                for (ichile = 0; ichile < icsingleValue; ichile++)
+                                for (valueIndex = 0; valueIndex < singleCount; valueIndex++)
                                 {
-                                    if (((ContourLine)items[ii]).FValue == singleValue[ichile])
+                                    if (((ContourLine)items[ii]).FValue == singleValue[valueIndex])
                                     {
-                                        ((ContourLine)items[ii]).fSingleValue = singleValue[ichile];
+                                        ((ContourLine)items[ii]).fSingleValue = singleValue[valueIndex];
                                     }
                                 }
                             }
-                            for (ichile = 0; ichile < iValueTmp; ichile++)
+                            for (valueIndex = 0; valueIndex < coarseCount; valueIndex++)
                             {
-                                if (((ContourLine)items[ii]).FValue == coarseValue[ichile] && ((ContourLine)items[ii]).type != 1)
+                                if (((ContourLine)items[ii]).FValue == coarseValue[valueIndex] && ((ContourLine)items[ii]).type != 1)
                                 {
                                     ((ContourLine)items[ii]).LineWidth = property.线条宽度 * 2;
                                 }
@@ -296,9 +296,9 @@ namespace renvofen.micaps3
                         
                         if (property.指定显示)
                         {
-                            if (icsingleValue>0)
+                            if (singleCount>0)
                             {
-                                for (jj = 0; jj < icsingleValue; jj++)
+                                for (jj = 0; jj < singleCount; jj++)
                                 {
                                     if (singleValue[jj] == ((ContourLine)items[ii]).FValue)
                                     {
@@ -313,9 +313,9 @@ namespace renvofen.micaps3
                                             ((ContourLine)items[ii]).LineWidth = property.线条宽度;
                                         }
 
-                                        for (ichile = 0; ichile < iValueTmp; ichile++)
+                                        for (valueIndex = 0; valueIndex < coarseCount; valueIndex++)
                                         {
-                                            if (((ContourLine)items[ii]).FValue == coarseValue[ichile] && ((ContourLine)items[ii]).type != 1)
+                                            if (((ContourLine)items[ii]).FValue == coarseValue[valueIndex] && ((ContourLine)items[ii]).type != 1)
                                             {
                                                 ((ContourLine)items[ii]).LineWidth = property.线条宽度 * 2;
                                             }
@@ -339,9 +339,9 @@ namespace renvofen.micaps3
                                 ((ContourLine)items[ii]).LineWidth = property.线条宽度;
                             }
 
-                            for (ichile = 0; ichile < iValueTmp; ichile++)
+                            for (valueIndex = 0; valueIndex < coarseCount; valueIndex++)
                             {
-                                if (((ContourLine)items[ii]).FValue == coarseValue[ichile] && ((ContourLine)items[ii]).type != 1)
+                                if (((ContourLine)items[ii]).FValue == coarseValue[valueIndex] && ((ContourLine)items[ii]).type != 1)
                                 {
                                     ((ContourLine)items[ii]).LineWidth = property.线条宽度 * 2;
                                 }
@@ -371,7 +371,7 @@ namespace renvofen.micaps3
                 if (property.是否填值)
                 {
                     cfont = new Font("宋体", 9);
-                    drawBruch = new SolidBrush(Color.Red);
+                    drawBrush = new SolidBrush(Color.Red);
                     for (ii = 0; ii < ContourPlat.isize; ii++)
                     {
                         for (jj = 0; jj < ContourPlat.jsize; jj++)
@@ -385,7 +385,7 @@ namespace renvofen.micaps3
                                     x2 = ContourPlat.slon + ii * ContourPlat.lonInterval;
                                     y2 = ContourPlat.slat + jj * ContourPlat.latInterval;
                                     map.MemTY(x2, y2, ref mx, ref my);
-                                    pDC.DrawString(ContourPlat.grid[ii, jj].ToString(), cfont, drawBruch, mx, my);
+                                    pDC.DrawString(ContourPlat.grid[ii, jj].ToString(), cfont, drawBrush, mx, my);
                                 }
                             }
                             else
@@ -395,14 +395,14 @@ namespace renvofen.micaps3
                                     x2 = ContourPlat.slon + ii * ContourPlat.lonInterval;
                                     y2 = ContourPlat.slat + jj * ContourPlat.latInterval;
                                     map.MemTY(x2, y2, ref mx, ref my);
-                                    pDC.DrawString(ContourPlat.grid[ii, jj].ToString(), cfont, drawBruch, mx, my);
+                                    pDC.DrawString(ContourPlat.grid[ii, jj].ToString(), cfont, drawBrush, mx, my);
                                 
                                 }
                             }
                         }
                     }
                     cfont = null;
-                    drawBruch = null;
+                    drawBrush = null;
                 }
             }
 
@@ -428,7 +428,7 @@ namespace renvofen.micaps3
         {
             float mx = 0, my = 0;
 
-            string myLableCaption ;
+            string myLabelCaption ;
             float stringlength;
 
             GraphicsPath path = new GraphicsPath();
@@ -445,7 +445,7 @@ namespace renvofen.micaps3
 
             SolidBrush strBuf = new SolidBrush(Color.FromArgb(150, 2, 23, 250));
             SolidBrush line = new SolidBrush(Color.White);
-            SolidBrush drawBruch = new SolidBrush(property.标注颜色);
+            SolidBrush drawBrush = new SolidBrush(property.标注颜色);
             Pen pen3 = new Pen(property.线条颜色, property.线条宽度 * 2);
             // n is the number of points per labelled segment. With smoothing on, more points are
             // added per grid cell, so n grows with the smoothing count and shrinks as lonInterval
@@ -463,20 +463,20 @@ namespace renvofen.micaps3
             int CountCaptionNo;
             int[] CaptionNo;
             string lineSelect;
-            int icsingleValue = 0;
+            int singleCount = 0;
             string[] arr;
             if (property.指定显示)
             {
                 lineSelect = property.指定显示值;
                 arr = GlobalRes.ToStringArray(lineSelect);
-                icsingleValue = Convert.ToInt32(arr[0]);
-                if (icsingleValue > 0)
+                singleCount = Convert.ToInt32(arr[0]);
+                if (singleCount > 0)
                 {
-                    singleValue = new float[icsingleValue];
+                    singleValue = new float[singleCount];
                 }
-                for (int tmp1 = 0; tmp1 < icsingleValue; tmp1++)
+                for (int i = 0; i < singleCount; i++)
                 {
-                    singleValue[tmp1] = Convert.ToSingle(arr[tmp1 + 1]);
+                    singleValue[i] = Convert.ToSingle(arr[i + 1]);
                 }
             }
 
@@ -504,20 +504,20 @@ namespace renvofen.micaps3
                     CountCaptionNo = -1;
 
                     CaptionNo = new int[diff1];
-                    myLableCaption = (((ContourLine)items[ii]).FValue).ToString() ;
+                    myLabelCaption = (((ContourLine)items[ii]).FValue).ToString() ;
 
                     if (((ContourLine)items[ii]).FValue==NO_DATA)
                     {
-                        myLableCaption = "";
+                        myLabelCaption = "";
                     }
 
                     // Half the label width plus 5 pixels is the gap cut out of the line on each
                     // side of a label point. An empty label leaves no gap.
-                    stringlength = (int)pDC.MeasureString(myLableCaption, textFont).Width / 2;
+                    stringlength = (int)pDC.MeasureString(myLabelCaption, textFont).Width / 2;
 
 
                     stringlength = stringlength + 5;
-                    if (myLableCaption.Length == 0)
+                    if (myLabelCaption.Length == 0)
                         stringlength = 0;
                     // The line is cut into runs of n points, and each run gets one label gap. The
                     // last run ends at the final point so no tail is dropped.
@@ -538,20 +538,20 @@ namespace renvofen.micaps3
                     }
                     if (property.指定显示)
                     {
-                        for (int CCfather = 0; CCfather <= CountCaptionNo; CCfather++)
+                        for (int captionIndex = 0; captionIndex <= CountCaptionNo; captionIndex++)
                         {
-                            if (icsingleValue > 0)
+                            if (singleCount > 0)
                             {
-                                for (int single = 0; single < icsingleValue; single++)
+                                for (int single = 0; single < singleCount; single++)
                                 {
                                     if (singleValue[single] == ((ContourLine)items[ii]).FValue)
                                     {
-                                        int tmp2 = CaptionNo[CCfather];
-                                        myLableCaption = (((ContourLine)items[ii]).FValue).ToString();
+                                        int pointIndex = CaptionNo[captionIndex];
+                                        myLabelCaption = (((ContourLine)items[ii]).FValue).ToString();
 
                                         if (((ContourLine)items[ii]).FValue == NO_DATA)
                                         {
-                                            myLableCaption = "";
+                                            myLabelCaption = "";
                                         }
 
                                         if (diff1 > 0)
@@ -559,11 +559,11 @@ namespace renvofen.micaps3
                                             // Text is rotated along the direction from the
                                             // labelled point to the next point. The label sits in
                                             // the gap IsoAddPath left.
-                                            DrawStrRoto(pDC, myLableCaption, textFont, drawBruch, wordOut[tmp2], wordOut[tmp2 + 1]);
+                                            DrawStrRoto(pDC, myLabelCaption, textFont, drawBrush, wordOut[pointIndex], wordOut[pointIndex + 1]);
                                         }
                                         else
                                         {
-                                            pDC.DrawString(myLableCaption, textFont, drawBruch, wordOut[0]);
+                                            pDC.DrawString(myLabelCaption, textFont, drawBrush, wordOut[0]);
                                         }
 
                                     }
@@ -574,21 +574,21 @@ namespace renvofen.micaps3
                     }
                     else
                     {
-                        for (int CCfather = 0; CCfather <= CountCaptionNo; CCfather++)
+                        for (int captionIndex = 0; captionIndex <= CountCaptionNo; captionIndex++)
                         {
-                            int non = CaptionNo[CCfather];
-                            myLableCaption = (((ContourLine)items[ii]).FValue).ToString(); ;
+                            int pointIndex = CaptionNo[captionIndex];
+                            myLabelCaption = (((ContourLine)items[ii]).FValue).ToString();
                             if (((ContourLine)items[ii]).FValue == NO_DATA)
                             {
-                                myLableCaption = "";
+                                myLabelCaption = "";
                             }
                             if (diff1 > 0)
                             {
-                                DrawStrRoto(pDC, myLableCaption, textFont, drawBruch, wordOut[non], wordOut[non + 1]);
+                                DrawStrRoto(pDC, myLabelCaption, textFont, drawBrush, wordOut[pointIndex], wordOut[pointIndex + 1]);
                             }
                             else
                             {
-                                pDC.DrawString(myLableCaption, textFont, drawBruch, wordOut[0]);
+                                pDC.DrawString(myLabelCaption, textFont, drawBrush, wordOut[0]);
                             }
                         }
                     }
@@ -600,9 +600,9 @@ namespace renvofen.micaps3
             {
                 if (property.指定显示)
                 {
-                    for (int labelFather = 0; labelFather < items.Count; labelFather++)
+                    for (int lineIndex = 0; lineIndex < items.Count; lineIndex++)
                     {
-                        LineType = ((ContourLine)items[labelFather]).LineType;
+                        LineType = ((ContourLine)items[lineIndex]).LineType;
                         switch (LineType)
                         {
                             case 0:
@@ -628,12 +628,12 @@ namespace renvofen.micaps3
                             default:
                                 break;
                         }
-                        if (icsingleValue > 0)
+                        if (singleCount > 0)
                         {
-                            for (int single = 0; single < icsingleValue; single++)
+                            for (int single = 0; single < singleCount; single++)
                             {
 
-                                if ((property.小于0虚线) && (((ContourLine)items[labelFather]).FValue < 0.0f))
+                                if ((property.小于0虚线) && (((ContourLine)items[lineIndex]).FValue < 0.0f))
                                 {
                                     pen3.DashStyle = DashStyle.Dash;
                                     labelLinePen.DashStyle = DashStyle.Dash;
@@ -643,22 +643,22 @@ namespace renvofen.micaps3
                                     pen3.DashStyle = DashStyle.Solid;
                                     labelLinePen.DashStyle = DashStyle.Solid;
                                 }
-                                if (singleValue[single] == ((ContourLine)items[labelFather]).FValue)
+                                if (singleValue[single] == ((ContourLine)items[lineIndex]).FValue)
                                 {
-                                    if (((ContourLine)items[labelFather]).LineWidth > property.线条宽度)
+                                    if (((ContourLine)items[lineIndex]).LineWidth > property.线条宽度)
                                     {
                                         try
                                         {
-                                            pDC.DrawPath(pen3, captionLayer[labelFather]);
+                                            pDC.DrawPath(pen3, captionLayer[lineIndex]);
                                         }
                                         catch
                                         {
-                                            pDC.DrawPath(new Pen(property.线条颜色, 1), captionLayer[labelFather]);
+                                            pDC.DrawPath(new Pen(property.线条颜色, 1), captionLayer[lineIndex]);
                                         }
                                     }
                                     else
                                     {
-                                        pDC.DrawPath(labelLinePen, captionLayer[labelFather]);
+                                        pDC.DrawPath(labelLinePen, captionLayer[lineIndex]);
                                     }
                                 }
 
@@ -670,9 +670,9 @@ namespace renvofen.micaps3
                 }
                 else
                 {
-                    for (int labelFather = 0; labelFather < items.Count; labelFather++)
+                    for (int lineIndex = 0; lineIndex < items.Count; lineIndex++)
                     {
-                        LineType = ((ContourLine)items[labelFather]).LineType;
+                        LineType = ((ContourLine)items[lineIndex]).LineType;
                         switch (LineType)
                         {
                             case 0:
@@ -699,7 +699,7 @@ namespace renvofen.micaps3
                                 break;
 
                         }
-                        if(property.小于0虚线 && ((ContourLine)items[labelFather]).FValue<0.0f)
+                        if(property.小于0虚线 && ((ContourLine)items[lineIndex]).FValue<0.0f)
                         {
                             pen3.DashStyle = DashStyle.Dash;
                             labelLinePen.DashStyle = DashStyle.Dash;
@@ -708,13 +708,13 @@ namespace renvofen.micaps3
                             pen3.DashStyle = DashStyle.Solid;
                             labelLinePen.DashStyle = DashStyle.Solid;
                         }
-                        if (((ContourLine)items[labelFather]).LineWidth > property.线条宽度)
+                        if (((ContourLine)items[lineIndex]).LineWidth > property.线条宽度)
                         {
-                            pDC.DrawPath(pen3, captionLayer[labelFather]);
+                            pDC.DrawPath(pen3, captionLayer[lineIndex]);
                         }
                         else
                         {
-                            pDC.DrawPath(labelLinePen, captionLayer[labelFather]);
+                            pDC.DrawPath(labelLinePen, captionLayer[lineIndex]);
                         }
                     }   
                 }
@@ -730,7 +730,7 @@ namespace renvofen.micaps3
             labelLinePen.Dispose();
             strBuf.Dispose();
             line.Dispose();
-            drawBruch.Dispose();
+            drawBrush.Dispose();
             pen3.Dispose();
             Map_point = null;
             CaptionNo = null;
@@ -999,10 +999,9 @@ namespace renvofen.micaps3
          PointF pf, PointF dpf)
         {
             PointF spoint=new PointF();
-            spoint = new PointF();
-            spoint.X = spoint.X = (pf.X - (int)gg.MeasureString(str, ft).Width / 2);
+            spoint.X = (pf.X - (int)gg.MeasureString(str, ft).Width / 2);
 
-            spoint.Y = spoint.Y = (pf.Y - (int)gg.MeasureString(str, ft).Height / 2);
+            spoint.Y = (pf.Y - (int)gg.MeasureString(str, ft).Height / 2);
 
             Matrix myMatrix = new Matrix();
             float angle = 0;
@@ -1354,10 +1353,7 @@ namespace renvofen.micaps3
 
                 for (i = 0; i < GlobalRes.pingfenStaNum; i++)
                 {
-                    for (i = 0; i < GlobalRes.pingfenStaNum; i++)
-                    {
-                        sw.WriteLine(" {0}  {1}  ", GlobalRes.pingfenStaID[i], valueTmp[i]);
-                    }
+                    sw.WriteLine(" {0}  {1}  ", GlobalRes.pingfenStaID[i], valueTmp[i]);
                 }
             }
         }
