@@ -443,7 +443,7 @@ namespace renvofen.micaps3
             Pen labelLinePen = new Pen(property.线条颜色, property.线条宽度);
             labelLinePen.DashStyle = (DashStyle)property.线条类型;
 
-            SolidBrush strBuf = new SolidBrush(Color.FromArgb(150, 2, 23, 250));
+            SolidBrush fillBrush = new SolidBrush(Color.FromArgb(150, 2, 23, 250));
             SolidBrush line = new SolidBrush(Color.White);
             SolidBrush drawBrush = new SolidBrush(property.标注颜色);
             Pen pen3 = new Pen(property.线条颜色, property.线条宽度 * 2);
@@ -728,7 +728,7 @@ namespace renvofen.micaps3
             blackPen.Dispose();
             textFont.Dispose();
             labelLinePen.Dispose();
-            strBuf.Dispose();
+            fillBrush.Dispose();
             line.Dispose();
             drawBrush.Dispose();
             pen3.Dispose();
@@ -873,7 +873,7 @@ namespace renvofen.micaps3
             Pen labelLinePen = new Pen(property.线条颜色, property.线条宽度);
             labelLinePen.DashStyle = (DashStyle)property.线条类型;
 
-            SolidBrush strBuf;
+            SolidBrush fillBrush;
             SolidBrush line = new SolidBrush(Color.Black);
             Pen pen3 = new Pen(property.线条颜色, property.线条宽度 * 2);
 
@@ -945,16 +945,16 @@ namespace renvofen.micaps3
                     // Band colour index is shifted by 2 so fColor values down to -2 map to the
                     // first legend colours. It pairs with the (ii-2) offset in setColorBar; change
                     // both together.
-                    strBuf = new SolidBrush(fillColorList[(int)ContourPlat.TLine[ii].fColor+2]);
+                    fillBrush = new SolidBrush(fillColorList[(int)ContourPlat.TLine[ii].fColor+2]);
                     try
                     {
-                        pDC.FillPolygon(strBuf, ContourPlat.TLine[ii].Map_point);
+                        pDC.FillPolygon(fillBrush, ContourPlat.TLine[ii].Map_point);
                     }
                     catch
                     {
                         continue;
                     }
-                    strBuf.Dispose();
+                    fillBrush.Dispose();
                 }
 
                 if (cB == null)

@@ -230,15 +230,15 @@ using System.IO;
         /// </summary>
         public Color getColor()
         {
-            bool allref = true;
+            bool allUsed = true;
             for (int h = 0; h < colorNum; h++)
             {
                 if (!colorSelect[layerInGroup, h])
                 {
-                    allref = false;
+                    allUsed = false;
                 }
             }
-            if (allref)
+            if (allUsed)
             {
                 resetColorSelect();
             }
