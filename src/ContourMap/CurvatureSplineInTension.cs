@@ -774,7 +774,7 @@ namespace ContourMap
                                 {
                                     continue;
                                 }
-                                bool change_to_negtive = true;
+                                bool change_to_negative = true;
 
                                 if (near_grid_point.VirtualPointList != null)
                                 {
@@ -782,13 +782,13 @@ namespace ContourMap
                                     {
                                         if (this.grid_geometrization.InRegion(near_grid_point.VirtualPointList[l].ii, near_grid_point.VirtualPointList[l].jj))
                                         {
-                                            change_to_negtive = false;
+                                            change_to_negative = false;
                                             break;
                                         }
                                     }
                                 }
 
-                                if (change_to_negtive)
+                                if (change_to_negative)
                                 {
                                     near_grid_point.ConnectedRegionID = -1;
                                 }

@@ -592,7 +592,7 @@ namespace ContourMap
 		/// <summary>
 		/// This compares references, not positions.
 		/// </summary>
-		private bool IsExsistGridPoint(GridPoint grid_point)
+		private bool IsExistGridPoint(GridPoint grid_point)
 		{
 			for (int i = 0; i < GridPointList.Count; i++)
 			{
